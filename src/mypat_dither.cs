@@ -1537,7 +1537,7 @@ namespace Color_Dithering
                             color_G = 235;
                             color_B = 237;
                         }
-                        if (color_R == 0 && color_G == 113 && color_B == 115)
+                        if (color_R == 0 && color_G == 114 && color_B == 115)
                         {
                             color_R = 0;
                             color_G = 133;
@@ -2485,7 +2485,7 @@ namespace Color_Dithering
                             color_G = 235;
                             color_B = 237;
                         }
-                        if (color_R == 0 && color_G == 113 && color_B == 115)
+                        if (color_R == 0 && color_G == 114 && color_B == 115)
                         {
                             color_R = 0;
                             color_G = 133;

@@ -1620,6 +1620,7 @@ namespace Color_Dithering
                     Fm1.x2_ImageSizeChange(Fm1);
                 }
             }
+            Fm1.ConvertResult_ImageCopy(Fm1);
             try
             {
                 // A stopped run shows the untouched source instead of the partial result. Any

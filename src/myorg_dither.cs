@@ -468,9 +468,9 @@ namespace Color_Dithering
 		{
 		  // In half-height mode the top margin is halved, because the image was squashed
 		  // vertically before dithering.
-		  Rectangle r2 = new Rectangle(Glbl.ImageLeftTop_W_px, Glbl.ImageLeftTop_H_px / 2, Fm1.bmp_pic_box1.Width, Fm1.bmp_pic_box1.Height);
-		  Rectangle r21 = new Rectangle(0, 0, r2.Width, r2.Height);
-		  gra1.DrawImage(tempBmp1, r21, r2, GraphicsUnit.Pixel);
+		  Rectangle r22 = new Rectangle(Glbl.ImageLeftTop_W_px, Glbl.ImageLeftTop_H_px / 2, Fm1.bmp_pic_box1.Width, Fm1.bmp_pic_box1.Height);
+		  Rectangle r21 = new Rectangle(0, 0, r22.Width, r22.Height);
+		  gra1.DrawImage(tempBmp1, r21, r22, GraphicsUnit.Pixel);
 
 		  Fm1.bmp_pic_box2 = bmp21;
 

@@ -26,7 +26,7 @@ namespace Color_Dithering.Tests
         static string Result(string picture) { return Path.Combine(Path.GetDirectoryName(picture), Path.GetFileNameWithoutExtension(picture) + "_dither.png"); }
 
         // Selects the method and its options, registers the picture and runs it.
-        static Bitmap Convert(FormHost host, string picture, int method, int colors = 0, int mode = 0, bool pc88 = false, bool x2 = false, bool pattern1_x2 = false)
+        static Bitmap Convert(FormHost host, string picture, int method, int colors = 0, int mode = 0, bool pc88 = false, bool x2 = false, bool pattern1_x2 = false, string gamma = "0")
         {
             host.Ui(() =>
             {
@@ -37,6 +37,7 @@ namespace Color_Dithering.Tests
                 host.Form.checkBox5.Checked = pc88;
                 host.Form.checkBox12.Checked = x2;
                 host.Form.checkBox1.Checked = pattern1_x2;
+                host.Form.comboBox3.SelectedItem = gamma;
                 host.Form.ImageFile_Regist(new[] { picture });
             });
             host.Run();
@@ -141,6 +142,26 @@ namespace Color_Dithering.Tests
                 Regex time = new Regex(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d \.\d{3}$");
                 Assert.Matches(time, host.Ui(() => host.Form.textBox4.Text));
                 Assert.Matches(time, host.Ui(() => host.Form.textBox6.Text));
+            }
+        }
+
+        [Fact]
+        public void Gamma_selector_reaches_the_engine()
+        {
+            using (FormHost host = new FormHost())
+            {
+                string picture = host.Picture("grey", 24, 24, (x, y) => Color.FromArgb(255, 128, 128, 128));
+                double[] brightness = new double[2];
+                string[] gamma = { "-3", "+3" };
+                for (int i = 0; i < 2; i++)
+                {
+                    host.Ui(() => host.Form.button4.PerformClick());
+                    using (Bitmap result = Convert(host, picture, 0, gamma: gamma[i]))
+                    {
+                        brightness[i] = Colors(result).Average(c => c.R + c.G + c.B);
+                    }
+                }
+                Assert.True(brightness[0] > brightness[1] + 60, string.Join(" ", brightness));
             }
         }
 

@@ -166,6 +166,27 @@ namespace Color_Dithering.Tests
         }
 
         [Fact]
+        public void Segment_tables_keep_white_white_and_X8n_from_running_away()
+        {
+            using (FormHost host = new FormHost())
+            {
+                string rectangle = host.Picture("rect", 160, 120, (x, y) => x >= 40 && x < 120 && y >= 30 && y < 90 ? Color.FromArgb(255, 205, 210, 235) : Color.White);
+                string white = host.Picture("white", 64, 48, (x, y) => Color.White);
+                // method, mode, picture, least mean brightness: X8n mode 1 once spread a solid
+                // block from the rectangle; X8n mode 4 and x16 mode 0 once darkened white.
+                foreach (Tuple<int, int, string, double> run in new[] { Tuple.Create(5, 1, rectangle, 0.85), Tuple.Create(5, 4, white, 0.97), Tuple.Create(4, 0, white, 0.97) })
+                {
+                    host.Ui(() => host.Form.button4.PerformClick());
+                    using (Bitmap result = Convert(host, run.Item3, run.Item1, mode: run.Item2))
+                    {
+                        double brightness = Colors(result).Average(c => (c.R + c.G + c.B) / 765.0);
+                        Assert.True(brightness >= run.Item4, run + ": " + brightness);
+                    }
+                }
+            }
+        }
+
+        [Fact]
         public void Stop_leaves_no_result_and_ends_the_run()
         {
             using (FormHost host = new FormHost())

@@ -219,9 +219,7 @@ namespace Color_Dithering
 
         /// <summary>
         /// Fills the left and top padding of bmp_pic_box2 with the nearest picture pixel, so the
-        /// padding dithers like the picture's edge. The result is a new bitmap of the same size
-        /// that no Graphics has drawn on: only then does Mono's LockBits hand out the bitmap's own
-        /// buffer, which the FS engines keep using after UnlockBits.
+        /// padding dithers like the picture's edge. The result is a new bitmap of the same size.
         /// </summary>
         public void FS_SideSpace_ImgCopy()
         {

@@ -188,10 +188,6 @@ namespace Color_Dithering
 
             lock (thistask)
             {
-                bmpMem.UnlockBits(bmp_mem_data);
-            }
-            lock (thistask)
-            {
                 // bitmapのデータをByte配列にコピーする
                 byte_Image_Array = new byte[(bmpMemWidth * bmpMemHeight) * 4];
                 System.Runtime.InteropServices.Marshal.Copy(bmp_mem_data.Scan0, byte_Image_Array, 0, byte_Image_Array.Length);
@@ -433,6 +429,7 @@ namespace Color_Dithering
             {
                 // bitmapにByte配列をコピーする
                 System.Runtime.InteropServices.Marshal.Copy(byte_Image_Array, 0, bmp_mem_data.Scan0, byte_Image_Array.Length);
+                bmpMem.UnlockBits(bmp_mem_data);
 
                 //*****************************
                 // 新しいbitmap描画領域作成
@@ -497,6 +494,10 @@ namespace Color_Dithering
 
                 bmpMem2.Dispose();
                 g.Dispose();
+            }
+            else
+            {
+                bmpMem.UnlockBits(bmp_mem_data);
             }
 
             // Removes the padding added before the loop. This runs on the stopped path as well.

@@ -164,11 +164,6 @@ namespace Color_Dithering
 
 	  lock (thistask)
 	  {
-		bmpMem.UnlockBits(bmp_mem_data);
-	  }
-
-	  lock (thistask)
-	  {
 		// Four bytes per pixel in 32bpp ARGB. The layout is B, G, R, A in memory, which is why
 		// offset +2 is read as red.
 		byte_Image_Array = new byte[bmpMemWidth * bmpMemHeight * 4];
@@ -443,6 +438,7 @@ namespace Color_Dithering
 		// Writes the dithered bytes back. This is skipped when stopped, so a cancelled run leaves
 		// the working bitmap's contents as they were.
 		Marshal.Copy(byte_Image_Array, 0, bmp_mem_data.Scan0, byte_Image_Array.Length);
+		bmpMem.UnlockBits(bmp_mem_data);
 
 		//***************************
 
@@ -500,6 +496,10 @@ namespace Color_Dithering
 		tempBmp1.Dispose();
 		gra1.Dispose();
 
+	  }
+	  else
+	  {
+		bmpMem.UnlockBits(bmp_mem_data);
 	  }
 	  //-----
 

@@ -815,19 +815,6 @@ namespace Color_Dithering
             }
             else
             {
-                if (color_R >= 128)
-                {
-                    color_R = color_R - (int)((128 - Math.Abs(128 - color_R)) * Glbl.Gamma_Pluse_or_Minus * 0.05);
-                }
-                if (color_G >= 128)
-                {
-                    color_G = color_G - (int)((128 - Math.Abs(128 - color_G)) * Glbl.Gamma_Pluse_or_Minus * 0.05);
-                }
-                if (color_B >= 128)
-                {
-                    color_B = color_B - (int)((128 - Math.Abs(128 - color_B)) * Glbl.Gamma_Pluse_or_Minus * 0.05);
-                }
-
                 if (color_R < 128)
                 {
                     color_R = color_R - (int)((128 - Math.Abs(128 - color_R)) * Glbl.Gamma_Pluse_or_Minus * 0.05);
@@ -837,6 +824,19 @@ namespace Color_Dithering
                     color_G = color_G - (int)((128 - Math.Abs(128 - color_G)) * Glbl.Gamma_Pluse_or_Minus * 0.05);
                 }
                 if (color_B < 128)
+                {
+                    color_B = color_B - (int)((128 - Math.Abs(128 - color_B)) * Glbl.Gamma_Pluse_or_Minus * 0.05);
+                }
+
+                if (color_R >= 128)
+                {
+                    color_R = color_R - (int)((128 - Math.Abs(128 - color_R)) * Glbl.Gamma_Pluse_or_Minus * 0.05);
+                }
+                if (color_G >= 128)
+                {
+                    color_G = color_G - (int)((128 - Math.Abs(128 - color_G)) * Glbl.Gamma_Pluse_or_Minus * 0.05);
+                }
+                if (color_B >= 128)
                 {
                     color_B = color_B - (int)((128 - Math.Abs(128 - color_B)) * Glbl.Gamma_Pluse_or_Minus * 0.05);
                 }

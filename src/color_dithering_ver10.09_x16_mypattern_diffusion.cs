@@ -211,9 +211,10 @@ namespace Color_Dithering
                                 break;
                         }
                         // The two halves of each branch use the same formula, so the >=128 and
-                        // <128 split has no effect on the result. Only the sign and step of
-                        // Gamma_Pluse_or_Minus matter: 0.1 per unit when it is zero or below, and
-                        // 0.05 when above. For example, with a value of 2, mid-grey 128 loses
+                        // <128 split has no effect on the result. Each branch tests first the
+                        // half that its step moves away from 128, so no channel is stepped twice.
+                        // Only the sign and step of Gamma_Pluse_or_Minus matter: 0.1 per unit when
+                        // it is zero or below, and 0.05 when above. For example, with a value of 2, mid-grey 128 loses
                         // (int)(128*2*0.05)=12 and becomes 116. A negative value raises the
                         // channel.
                         if (Glbl.Gamma_Pluse_or_Minus <= 0)
@@ -228,13 +229,13 @@ namespace Color_Dithering
                         }
                         else
                         {
-                            if (color_R >= 128) { color_R -= (int)((128 - Math.Abs(128 - color_R)) * Glbl.Gamma_Pluse_or_Minus * 0.05); }
-                            if (color_G >= 128) { color_G -= (int)((128 - Math.Abs(128 - color_G)) * Glbl.Gamma_Pluse_or_Minus * 0.05); }
-                            if (color_B >= 128) { color_B -= (int)((128 - Math.Abs(128 - color_B)) * Glbl.Gamma_Pluse_or_Minus * 0.05); }
-
                             if (color_R < 128) { color_R -= (int)((128 - Math.Abs(128 - color_R)) * Glbl.Gamma_Pluse_or_Minus * 0.05); }
                             if (color_G < 128) { color_G -= (int)((128 - Math.Abs(128 - color_G)) * Glbl.Gamma_Pluse_or_Minus * 0.05); }
                             if (color_B < 128) { color_B -= (int)((128 - Math.Abs(128 - color_B)) * Glbl.Gamma_Pluse_or_Minus * 0.05); }
+
+                            if (color_R >= 128) { color_R -= (int)((128 - Math.Abs(128 - color_R)) * Glbl.Gamma_Pluse_or_Minus * 0.05); }
+                            if (color_G >= 128) { color_G -= (int)((128 - Math.Abs(128 - color_G)) * Glbl.Gamma_Pluse_or_Minus * 0.05); }
+                            if (color_B >= 128) { color_B -= (int)((128 - Math.Abs(128 - color_B)) * Glbl.Gamma_Pluse_or_Minus * 0.05); }
                         }
                         // This is the pattern threshold for this pixel, which repeats every 16
                         // pixels in both directions.

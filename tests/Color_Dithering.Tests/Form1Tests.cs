@@ -150,18 +150,19 @@ namespace Color_Dithering.Tests
         {
             using (FormHost host = new FormHost())
             {
-                string picture = host.Picture("grey", 24, 24, (x, y) => Color.FromArgb(255, 128, 128, 128));
-                double[] brightness = new double[2];
-                string[] gamma = { "-3", "+3" };
-                for (int i = 0; i < 2; i++)
+                Func<string, int, string, double> brightness = (picture, method, gamma) =>
                 {
                     host.Ui(() => host.Form.button4.PerformClick());
-                    using (Bitmap result = Convert(host, picture, 0, gamma: gamma[i]))
-                    {
-                        brightness[i] = Colors(result).Average(c => c.R + c.G + c.B);
-                    }
-                }
-                Assert.True(brightness[0] > brightness[1] + 60, string.Join(" ", brightness));
+                    using (Bitmap result = Convert(host, picture, method, gamma: gamma)) { return Colors(result).Average(c => c.R + c.G + c.B); }
+                };
+                string grey = host.Picture("grey", 24, 24, (x, y) => Color.FromArgb(255, 128, 128, 128));
+                double light = brightness(grey, 0, "-3"), dark = brightness(grey, 0, "+3");
+                Assert.True(light > dark + 60, light + " " + dark);
+
+                // x16 at +3 steps each channel once, so a brighter red never comes out darker.
+                double red170 = brightness(host.Picture("red170", 32, 16, (x, y) => Color.FromArgb(255, 170, 0, 0)), 4, "+3");
+                double red180 = brightness(host.Picture("red180", 32, 16, (x, y) => Color.FromArgb(255, 180, 0, 0)), 4, "+3");
+                Assert.True(red180 > red170, red170 + " " + red180);
             }
         }
 

@@ -610,6 +610,10 @@ namespace Color_Dithering
                             }
                             else if (color_R + color_G + color_B > 231)
                             {
+                                color_tmp_R = color_R;
+                                color_tmp_G = color_G;
+                                color_tmp_B = color_B;
+
                                 if (color_R >= pat_val - 37 && pat_val > 57)
                                 {
                                     color_R = 246;

@@ -249,7 +249,7 @@ namespace Color_Dithering.Tests
         }
 
         [Fact]
-        public void Pattern1_remaps_dark_cyan()
+        public void Pattern1_remaps_dark_cyan_and_retries_dark_red()
         {
             using (FormHost host = new FormHost())
             {
@@ -259,6 +259,13 @@ namespace Color_Dithering.Tests
                     List<Color> found = Colors(result);
                     Assert.Contains(Color.FromArgb(255, 0, 133, 135), found);
                     Assert.DoesNotContain(Color.FromArgb(255, 0, 114, 115), found);
+                }
+
+                // Where the white pass leaves a red pixel black, the dark retry takes dark red.
+                host.Ui(() => host.Form.button4.PerformClick());
+                using (Bitmap result = Convert(host, host.Picture("red", 16, 16, (x, y) => Color.FromArgb(255, 200, 20, 20)), 1))
+                {
+                    Assert.Contains(Color.FromArgb(255, 113, 20, 0), Colors(result));
                 }
             }
         }

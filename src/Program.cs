@@ -6,13 +6,11 @@ namespace Color_Dithering
     static class Program
     {
         /// <summary>
-        /// Starts the main window. The engines set pictureBox2.Image from their worker threads,
-        /// so cross-thread control access is allowed here.
+        /// Starts the main window.
         /// </summary>
         [STAThread]
         static void Main()
         {
-            Control.CheckForIllegalCrossThreadCalls = false;
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new Form1());

@@ -612,14 +612,14 @@ namespace Color_Dithering
                 // A stopped run shows the untouched source image instead of the partial result.
                 if (Glbl.Stop_flag != 2)
                 {
-                    Fm1.pictureBox2.Image = new Bitmap((Image)Fm1.bmp_pic_box2);
+                    Fm1.Invoke(new PictureBox_Update2(Fm1.DlgtPictureBox2_Update), Fm1.bmp_pic_box2);
                 }
                 else
                 {
-                    Fm1.pictureBox2.Image = new Bitmap((Image)Fm1.bmp_pic_box1);
+                    Fm1.Invoke(new PictureBox_Update2(Fm1.DlgtPictureBox2_Update), Fm1.bmp_pic_box1);
                 }
             }
-            catch { Fm1.pictureBox2.Image = null; }
+            catch { Fm1.Invoke((MethodInvoker)(() => { Fm1.pictureBox2.Image = null; })); }
             // The final call repeats the last percentage, so the bar ends on the value reached
             // even after a stop.
             Fm1.progressTxt1_Update(e); Fm1.progressBar1_Update(e);

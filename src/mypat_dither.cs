@@ -1629,10 +1629,10 @@ namespace Color_Dithering
             {
                 // A stopped run shows the untouched source instead of the partial result. Any
                 // failure here leaves the picture box empty.
-                if (Glbl.Stop_flag != 2) { Fm1.pictureBox2.Image = new Bitmap(Fm1.bmp_pic_box2); }
-                else { Fm1.pictureBox2.Image = new Bitmap(Fm1.bmp_pic_box1); }
+                if (Glbl.Stop_flag != 2) { Fm1.Invoke(new PictureBox_Update2(Fm1.DlgtPictureBox2_Update), new object[] { Fm1.bmp_pic_box2 }); }
+                else { Fm1.Invoke(new PictureBox_Update2(Fm1.DlgtPictureBox2_Update), new object[] { Fm1.bmp_pic_box1 }); }
             }
-            catch { Fm1.pictureBox2.Image = null; }
+            catch { Fm1.Invoke(new MethodInvoker(delegate () { Fm1.pictureBox2.Image = null; })); }
             Fm1.progressTxt1_Update(percent);
             Fm1.progressBar1_Update(percent);
         }
@@ -2571,11 +2571,11 @@ namespace Color_Dithering
             {
                 if (Glbl.Stop_flag != 2)
                 {
-                    Fm1.pictureBox2.Image = new Bitmap(Fm1.bmp_pic_box2);
+                    Fm1.Invoke(new PictureBox_Update2(Fm1.DlgtPictureBox2_Update), new object[] { Fm1.bmp_pic_box2 });
                 }
-                else { Fm1.pictureBox2.Image = new Bitmap(Fm1.bmp_pic_box1); }
+                else { Fm1.Invoke(new PictureBox_Update2(Fm1.DlgtPictureBox2_Update), new object[] { Fm1.bmp_pic_box1 }); }
             }
-            catch { Fm1.pictureBox2.Image = null; }
+            catch { Fm1.Invoke(new MethodInvoker(delegate () { Fm1.pictureBox2.Image = null; })); }
             Fm1.progressTxt1_Update(percent);
             Fm1.progressBar1_Update(percent);
         }
@@ -4093,13 +4093,12 @@ namespace Color_Dithering
             {
                 if (Glbl.Stop_flag != 2)
                 {
-                    // Publishes through the form's thread. The other variants assign the picture
-                    // box directly.
+                    // Publishes through the form's thread.
                     Fm1.Invoke(new PictureBox_Update2(Fm1.DlgtPictureBox2_Update), new object[] { Fm1.bmp_pic_box2 });
                 }
-                else { Fm1.pictureBox2.Image = new Bitmap(Fm1.bmp_pic_box1); }
+                else { Fm1.Invoke(new PictureBox_Update2(Fm1.DlgtPictureBox2_Update), new object[] { Fm1.bmp_pic_box1 }); }
             }
-            catch { Fm1.pictureBox2.Image = null; }
+            catch { Fm1.Invoke(new MethodInvoker(delegate () { Fm1.pictureBox2.Image = null; })); }
             Fm1.progressTxt1_Update(percent);
             Fm1.progressBar1_Update(percent);
         }

@@ -25,7 +25,8 @@ namespace Color_Dithering.Tests
             ManualResetEventSlim shown = new ManualResetEventSlim();
             thread = new Thread(() =>
             {
-                Control.CheckForIllegalCrossThreadCalls = false;
+                // Every run is checked: a control touched off the form's thread throws.
+                Control.CheckForIllegalCrossThreadCalls = true;
                 Form = new Form1();
                 Form.Shown += (s, e) => shown.Set();
                 Application.Run(Form);

@@ -1128,7 +1128,7 @@ namespace Color_Dithering
                                 }
                             }
                         }
-                        dither_vecter2 = 0;
+                        dither_vecter2 = 1;
                     }
                     else
                     {
@@ -1150,7 +1150,7 @@ namespace Color_Dithering
                                 }
                             }
                         }
-                        dither_vecter2 = 1;
+                        dither_vecter2 = 0;
                     }
                 }
 

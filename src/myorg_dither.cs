@@ -1041,7 +1041,7 @@ namespace Color_Dithering
 				}
 			  }
 			}
-		  dither_vecter2 = 0;
+		  dither_vecter2 = 1;
 		}//end if(dither_vecter2==0) 
 		else
 		{
@@ -1062,7 +1062,7 @@ namespace Color_Dithering
 				}
 			  }
 			}
-		  dither_vecter2 = 1;
+		  dither_vecter2 = 0;
 		}
 
 	  }//if(vector==1)
@@ -1820,7 +1820,7 @@ namespace Color_Dithering
 				}
 			  }
 			}
-		  dither_vecter2 = 0;
+		  dither_vecter2 = 1;
 
 		}//end if(dither_vecter2==0) 
 		else//４番目のデータが左右どちらに拡散する色誤差データかを判定している
@@ -1842,7 +1842,7 @@ namespace Color_Dithering
 				}
 			  }
 			}
-		  dither_vecter2 = 1;
+		  dither_vecter2 = 0;
 		}
 
 	  }//if(vector==1)

@@ -1647,9 +1647,9 @@ namespace Color_Dithering
 		  // from overwriting it.
 		  if (r + line_r1[j, i] + temp >= sub && ro == 0)
 		  {
-			// Extra error subtraction, largest near mid-grey. For r1 = 128: 129 * 0.77 = 99, and
-			// 99 * 0.1 = 9.
-			color_abs128_val = (129 - Math.Abs(128 - r1));
+			// Extra error subtraction, largest near mid-grey, from the level r1 takes. For a level
+			// of 128: 129 * 0.77 = 99, and 99 * 0.1 = 9.
+			color_abs128_val = (129 - Math.Abs(128 - sub));
 			color_abs128_val = (int)(color_abs128_val * 0.77);
 
 			if (color_abs128_val <= 1) { color_abs128_val = 1; }
@@ -1671,7 +1671,7 @@ namespace Color_Dithering
 
 		  if (g + line_g1[j, i] + temp >= subg && go == 0)
 		  {
-			color_abs128_val = (129 - Math.Abs(128 - r2));
+			color_abs128_val = (129 - Math.Abs(128 - subg));
 			color_abs128_val = (int)(color_abs128_val * 0.77);
 			if (color_abs128_val <= 1) { color_abs128_val = 1; }
 			color_abs128_val = (int)(color_abs128_val * 0.1);
@@ -1690,7 +1690,7 @@ namespace Color_Dithering
 
 		  if (b + line_b1[j, i] + temp >= subb && bo == 0)
 		  {
-			color_abs128_val = (129 - Math.Abs(128 - r3));
+			color_abs128_val = (129 - Math.Abs(128 - subb));
 			color_abs128_val = (int)(color_abs128_val * 0.77);
 			if (color_abs128_val <= 1) { color_abs128_val = 1; }
 			color_abs128_val = (int)(color_abs128_val * 0.1);

@@ -139,8 +139,14 @@ namespace Color_Dithering
             foreach (DataGridViewRow dg_row in rows)
             {
                 string file = (string)dg_row.Cells[0].Value;
+                bmp_pic_box1?.Dispose();
                 using (Bitmap source = new Bitmap(file)) { bmp_pic_box1 = new Bitmap(source); }
-                Invoke((MethodInvoker)(() => { pictureBox1.Image = new Bitmap(bmp_pic_box1); }));
+                Invoke((MethodInvoker)(() =>
+                {
+                    Image shown = pictureBox1.Image;
+                    pictureBox1.Image = new Bitmap(bmp_pic_box1);
+                    shown?.Dispose();
+                }));
                 convert_result = null;
 
                 switch (Glbl.ComboBox1_Parameter)
@@ -196,7 +202,9 @@ namespace Color_Dithering
 
         public void DlgtPictureBox2_Update(Bitmap bmp)
         {
+            Image shown = pictureBox2.Image;
             pictureBox2.Image = new Bitmap(bmp);
+            shown?.Dispose();
         }
 
         public void progressBar1_Update(int value)
@@ -233,6 +241,7 @@ namespace Color_Dithering
                     bmp_side.SetPixel(x, y, bmp_pic_box2.GetPixel(Math.Max(x, w_px), Math.Max(y, h_px)));
                 }
             }
+            bmp_pic_box2.Dispose();
             bmp_pic_box2 = bmp_side;
         }
 
@@ -254,6 +263,7 @@ namespace Color_Dithering
                     bmp_x2.SetPixel(x, y, Fm1.bmp_pic_box2.GetPixel(x / 2, y / 2));
                 }
             }
+            Fm1.bmp_pic_box2.Dispose();
             Fm1.bmp_pic_box2 = bmp_x2;
         }
 

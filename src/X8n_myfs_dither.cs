@@ -100,6 +100,7 @@ namespace Color_Dithering
                     // The copy is drawn shifted right and down by the padding, so diagonal error
                     // has room to land before the visible pixels. The padding is cropped off again
                     // after dithering.
+                    Fm1.bmp_pic_box2?.Dispose();
                     Fm1.bmp_pic_box2 = new Bitmap(Fm1.bmp_pic_box1.Width + Glbl.ImageLeftTop_W_px, Fm1.bmp_pic_box1.Height + Glbl.ImageLeftTop_H_px);
 
                     Graphics g = Graphics.FromImage(Fm1.bmp_pic_box2);
@@ -449,6 +450,7 @@ namespace Color_Dithering
                 Rectangle destRect = new Rectangle(0, 0, srcRect.Width, srcRect.Height);
                 g.DrawImage(bmpMem2, destRect, srcRect, System.Drawing.GraphicsUnit.Pixel);
 
+                bmpMem.Dispose();
                 Fm1.bmp_pic_box2 = bmpMem_new;
 
                 if (Fm1.checkBox5.Checked == false)

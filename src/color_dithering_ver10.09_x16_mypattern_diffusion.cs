@@ -58,6 +58,7 @@ namespace Color_Dithering
 
             // The output starts as a copy of the input, so pixels that are never written keep
             // their source colour.
+            Fm1.bmp_pic_box2?.Dispose();
             Fm1.bmp_pic_box2 = new Bitmap(Fm1.bmp_pic_box1);
 
             //동시 사용불가(등록정보가 다른애에서 이미 만들어짐)를... 별도의 객체에서 만든객체의 invoke를 사용하여 해결함.

@@ -79,6 +79,7 @@ namespace Color_Dithering
 		{
 		  // Working bitmap, padded by the left/top margin. The source is drawn at that offset so
 		  // that diffusion near the real edge has room to land.
+		  Fm1.bmp_pic_box2?.Dispose();
 		  Fm1.bmp_pic_box2 = new Bitmap(Fm1.bmp_pic_box1.Width + Glbl.ImageLeftTop_W_px, Fm1.bmp_pic_box1.Height + Glbl.ImageLeftTop_H_px);
 
 		  Graphics gra_bmp2_1 = Graphics.FromImage(Fm1.bmp_pic_box2);
@@ -453,6 +454,7 @@ namespace Color_Dithering
 		Rectangle r12 = new Rectangle(0, 0, r1.Width, r1.Height);
 		gra1.DrawImage(tempBmp1, r12, r1, GraphicsUnit.Pixel);
 
+		bmpMem.Dispose();
 		Fm1.bmp_pic_box2 = bmp21;
 
 		if (!(Fm1.checkBox5.Checked))

@@ -49,6 +49,7 @@ namespace Color_Dithering
 
             // Works on a copy so bmp_pic_box1 stays intact; a cancelled run shows that untouched
             // source again at the end.
+            Fm1.bmp_pic_box2?.Dispose();
             Fm1.bmp_pic_box2 = new Bitmap(Fm1.bmp_pic_box1);
 
             object ThisTask = new object();
@@ -1665,6 +1666,7 @@ namespace Color_Dithering
             int Threshold5 = 4;
             int Threshold6 = 0;
 
+            Fm1.bmp_pic_box2?.Dispose();
             Fm1.bmp_pic_box2 = new Bitmap(Fm1.bmp_pic_box1);
 
             object ThisTask = new object();
@@ -2609,6 +2611,7 @@ namespace Color_Dithering
             int Rtp2 = 0, Gtp2 = 0, Btp2 = 0;
             int Rdp = 0, Gdp = 0, Bdp = 0;
 
+            Fm1.bmp_pic_box2?.Dispose();
             Fm1.bmp_pic_box2 = new Bitmap(Fm1.bmp_pic_box1);
 
             object ThisTask = new object();
@@ -2618,6 +2621,7 @@ namespace Color_Dithering
                 {
                     // Re-copies the source inside the task, so the bitmap shown is a new copy made
                     // just before display.
+                    Fm1.bmp_pic_box2.Dispose();
                     Fm1.bmp_pic_box2 = new Bitmap(Fm1.bmp_pic_box1);
                     Fm1.Invoke(new PictureBox_Update2(Fm1.DlgtPictureBox2_Update), new object[] { Fm1.bmp_pic_box2 });
                 }

@@ -20,7 +20,9 @@ namespace Color_Dithering
         /// </summary>
         public void pc88_deform_image_half_size(Form1 Fm1)
         {
-            Fm1.bmp_pic_box2 = row_copy(Fm1.bmp_pic_box2, (Fm1.bmp_pic_box2.Height + 1) / 2, 2, 1);
+            Bitmap half = row_copy(Fm1.bmp_pic_box2, (Fm1.bmp_pic_box2.Height + 1) / 2, 2, 1);
+            Fm1.bmp_pic_box2.Dispose();
+            Fm1.bmp_pic_box2 = half;
             Glbl.Image_Y_Height = Fm1.bmp_pic_box2.Height;
         }
 

@@ -215,9 +215,9 @@ namespace Color_Dithering
                         // <128 split has no effect on the result. Each branch tests first the
                         // half that its step moves away from 128, so no channel is stepped twice.
                         // Only the sign and step of Gamma_Pluse_or_Minus matter: 0.1 per unit when
-                        // it is zero or below, and 0.05 when above. For example, with a value of 2, mid-grey 128 loses
-                        // (int)(128*2*0.05)=12 and becomes 116. A negative value raises the
-                        // channel.
+                        // it is zero or below, and 0.05 when above. For example, with a value of
+                        // 2, mid-grey 128 loses (int)(128*2*0.05)=12 and becomes 116. A negative
+                        // value raises the channel.
                         if (Glbl.Gamma_Pluse_or_Minus <= 0)
                         {
                             if (color_R >= 128) { color_R -= (int)((128 - Math.Abs(128 - color_R)) * Glbl.Gamma_Pluse_or_Minus * 0.1); }

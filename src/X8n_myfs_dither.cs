@@ -226,7 +226,6 @@ namespace Color_Dithering
                         x ^= (x >> 7);
                         x ^= y;
                         x ^= (y >> 26);
-                        x = x;
                         // Keeps x at four or more digits for the Substring below. Negative values
                         // are still shifted by only 1000.
                         if (x < 1000)
@@ -246,7 +245,6 @@ namespace Color_Dithering
                         x ^= (x >> 7);
                         x ^= y;
                         x ^= (y >> 26);
-                        x = x;
                         if (x < 1000)
                         {
                             x = x + 1000;
@@ -261,7 +259,6 @@ namespace Color_Dithering
                         x ^= (x >> 7);
                         x ^= y;
                         x ^= (y >> 26);
-                        x = x;
                         if (x < 1000)
                         {
                             x = x + 1000;
@@ -291,7 +288,6 @@ namespace Color_Dithering
                         x ^= (x >> 7);
                         x ^= y;
                         x ^= (y >> 26);
-                        x = x;
                         if (x < 1000)
                         {
                             x = x + 1000;
@@ -328,7 +324,6 @@ namespace Color_Dithering
                 // skipped and the displayed result stays as it was.
                 if (Glbl.Stop_flag == 2)
                 {
-                    Glbl.Stop_flag = 2;
                     break;
                 }
 
@@ -378,7 +373,6 @@ namespace Color_Dithering
                     // i は奇数 右から左 j 左から右
                     if (Glbl.Stop_flag == 2)
                     {
-                        Glbl.Stop_flag = 2;
                         break;
                     }
 

@@ -103,7 +103,6 @@ namespace Color_Dithering
                 // boundary. A stopped run still falls through to the resize and copy steps below.
                 if (Glbl.Stop_flag == 2)
                 {
-                    Glbl.Stop_flag = 2;
                     break;
                 }
                 // A whole row runs inside one Invoke on the UI thread. The per-pixel GetPixel and
@@ -305,8 +304,6 @@ namespace Color_Dithering
                             {
                                 if (color_mode != 0)
                                 {
-                                    max_color = max_color;
-                                    min_color = min_color;
                                     x16_color = x16_color - (x16_color / 16);
                                     color_R -= (int)((128 - Math.Abs(128 - color_R)) * (Glbl.Gamma_Pluse_or_Minus + 0.88) * 0.03);
                                     color_G -= (int)((128 - Math.Abs(128 - color_G)) * (Glbl.Gamma_Pluse_or_Minus + 0.88) * 0.03);
@@ -315,21 +312,18 @@ namespace Color_Dithering
                                     {
                                         color_R = (int)((color_R - (min_color)) * 0.28 + (x16_color * 0.37) + min_color + 0);
                                         color_R = color_R - (color_R % 2);
-                                        color_R_mono = color_R_mono;
                                         color_R_diff++;
                                     }
                                     if ((((min_color) + x16_color) < color_G) && (color_G < ((max_color) + x16_color)))
                                     {
                                         color_G = (int)((color_G - (min_color)) * 0.28 + (x16_color * 0.37) + min_color + 0);
                                         color_G = color_G - (color_G % 2);
-                                        color_G_mono = color_G_mono;
                                         color_G_diff++;
                                     }
                                     if ((((min_color) + x16_color) < color_B) && (color_B < ((max_color) + x16_color)))
                                     {
                                         color_B = (int)((color_B - (min_color)) * 0.28 + (x16_color * 0.37) + min_color + 0);
                                         color_B = color_B - (color_B % 2);
-                                        color_B_mono = color_B_mono;
                                         color_B_diff++;
                                     }
                                 }

@@ -305,7 +305,6 @@ namespace Color_Dithering
 		Application.DoEvents();
 		if (Glbl.Stop_flag == 2)
 		{
-		  Glbl.Stop_flag = 2;
 		  break;
 		}
 
@@ -366,7 +365,6 @@ namespace Color_Dithering
 		{
 		  if (Glbl.Stop_flag == 2)
 		  {
-			Glbl.Stop_flag = 2;
 			break;
 		  }
 		  dither_vecter1 = 0;        //error diffusion vecter 0

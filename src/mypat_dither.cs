@@ -80,7 +80,7 @@ namespace Color_Dithering
             {
                 // Checked once per row, so a stop request takes effect at the next row boundary.
                 // The partly converted image is then replaced by the source at the end.
-                if (Glbl.Stop_flag == 2) { Glbl.Stop_flag = 2; break; }
+                if (Glbl.Stop_flag == 2) { break; }
                 // Each whole row runs on the form's thread, because bmp_pic_box2 belongs to the
                 // form and GetPixel/SetPixel are not thread-safe. The progress update happens
                 // between rows, off that thread.
@@ -1689,7 +1689,7 @@ namespace Color_Dithering
 
             for (j = 0; j < Glbl.Image_Y_Height; j++)
             {
-                if (Glbl.Stop_flag == 2) { Glbl.Stop_flag = 2; break; }
+                if (Glbl.Stop_flag == 2) { break; }
                 Fm1.Invoke(new MethodInvoker(delegate ()
                 {
                     for (i = 0; i < Glbl.Image_X_Width; i++)
@@ -2707,7 +2707,7 @@ namespace Color_Dithering
             {
                 u = 1;
 
-                if (Glbl.Stop_flag == 2) { Glbl.Stop_flag = 2; break; }
+                if (Glbl.Stop_flag == 2) { break; }
 
                 for (j = 0; j < Glbl.Image_X_Width; j++)
                 {

@@ -23,13 +23,11 @@ namespace Color_Dithering
         int[,] line_r1 = new int[0, 0];
         int[,] line_g1 = new int[0, 0];
         int[,] line_b1 = new int[0, 0];
-        int[] line_array = new int[3] { 0, 1, 2 };
         int diff_R = 0;
         int diff_G = 0;
         int diff_B = 0;
         int dither_vecter1 = 0;
         int dither_vecter2 = 1;
-        int color_abs128_val = 0;
         byte[] byte_Image_Array;
         BitmapData bmp_mem_data;
         float fs_div = 0;
@@ -68,9 +66,7 @@ namespace Color_Dithering
             int bmpMemWidth = 0;
             int bmpMemHeight = 0;
 
-            var randomNumberGenerator = new Random();
-            // Fixed seeds make the noise the same on every run for the same image size. The Random
-            // created above does not feed this noise.
+            // Fixed seeds make the noise the same on every run for the same image size.
             x = 1234567;
             y = 4292874;
 
@@ -80,7 +76,6 @@ namespace Color_Dithering
             long loop_x;
             long array_length;
 
-            var option_select = Glbl.ComboBox1_Parameter;
             color_mode = Glbl.ComboBox5_Parameter;
 
             diff_R = 0;
@@ -536,10 +531,6 @@ namespace Color_Dithering
             rgb_count = 0;
             loop_cnt = 0;
 
-            // Indices wrap into 0..15, so negative i or j must never reach here. The area check in
-            // Painting guarantees this.
-            Glbl.X16_PATTERN_DITHER1(i % 16, j % 16);
-
             byte tmp;
             int local_e = 0;
             int local_m = 0;
@@ -552,7 +543,6 @@ namespace Color_Dithering
             float matrix_val = 0; ;
             // Only a default. color_max_change1/2 overwrite fs_div for every segment tested.
             fs_div = 23.6F;
-            var randomNumberGenerator = new Random();
 
             // Flag 1 returns before the pixel is read, leaving it unchanged. Painting always
             // passes 0.

@@ -23,7 +23,6 @@ namespace Color_Dithering
             int i = 0;
             int j = 0;
             int k = 0;
-            int m = 0;
             int n = 0;
             int c1 = 0;
             int c2 = 0;
@@ -48,11 +47,8 @@ namespace Color_Dithering
             int x16_value = 0;
             int x16_color = 0;
             int x16_RGB_max_value = 0;
-            int x16_RGB_min_value = 0;
             int rgb_count = 0;
             int mono_color_flag = 0;
-
-            int mono_div_count = 0;
 
             int loop_cnt = 0;
 
@@ -119,7 +115,6 @@ namespace Color_Dithering
                         // pixel along the row.
                         loop_cnt = 0;
                         k = 0;
-                        m = 0;
                         n = 0;
                         mono_color_flag = 0;
                         try
@@ -261,7 +256,6 @@ namespace Color_Dithering
                         if (Glbl.Alpha_color_max_flag == true) { color_A = 255; }
 
                         x16_RGB_max_value = x16_max_color_value(color_R, color_G, color_B);
-                        x16_RGB_min_value = x16_min_color_value(color_R, color_G, color_B);
 
                         // This loop tries up to 13 palette segments, with loop_cnt running from 0
                         // to 12. Setting loop_cnt to 255 ends the loop once a colour is chosen.
@@ -277,16 +271,6 @@ namespace Color_Dithering
                             // The threshold is kept at 1 or more. The 32-pixel grid step below can
                             // still take it down to -3.
                             if (x16_color < 1) { x16_color = 1; }
-                            switch (color_mode)
-                            {
-                                case 0: mono_div_count = 2; break;
-                                case 1: mono_div_count = 4; break;
-                                case 2: mono_div_count = 6; break;
-                                case 3: mono_div_count = 8; break;
-                                case 4: mono_div_count = 10; break;
-                                case 5: mono_div_count = 12; break;
-                                default: mono_div_count = 2; break;
-                            }
                             rgb_count = 0;
 
                             // This lowers the threshold by 4 at every 32x32 origin, and at the

@@ -28,7 +28,6 @@ namespace Color_Dithering
 	int[,] line_g1 = new int[0, 0];
 	int[,] line_b1 = new int[0, 0];
 
-	int[] line_array = { 0, 1, 2 };
 	int dither_vecter1;
 	int dither_vecter2 = 1;
 
@@ -62,10 +61,6 @@ namespace Color_Dithering
 
 	  int x = 1234567;
 	  int y = 4292874;
-
-	  Random random = new Random();
-
-	  int live_Color = Glbl.ComboBox1_Parameter;
 
 	  int col1 = Glbl.ComboBox2_Parameter;
 
@@ -531,15 +526,6 @@ namespace Color_Dithering
 	  int g13 = 248;
 	  int b13 = 245;
 
-	  int image_array_length = 0;
-	  int matrix_array_length = 0;
-
-	  int ro = 0;
-	  int go = 0;
-	  int bo = 0;
-
-	  int eo = 0;
-
 	  int rr = 0;
 	  int rg = 0;
 	  int rb = 0;
@@ -555,9 +541,6 @@ namespace Color_Dithering
 	  int eb = 0;
 
 	  float matrix_div = 23.1f;
-	  int all_color = 0;
-
-	  Random random = new Random();
 
 	  color_mode = Glbl.ComboBox2_Parameter;
 
@@ -1193,9 +1176,6 @@ namespace Color_Dithering
 
 	  int a, r, g, b;
 
-	  int image_array_length = 0;
-	  int matrix_array_length = 0;
-
 	  int rr = 0;
 	  int rg = 0;
 	  int rb = 0;
@@ -1206,7 +1186,6 @@ namespace Color_Dithering
 	  int go = 0;
 	  int bo = 0;
 
-	  int eo = 0;
 	  int rg3 = 0;
 
 	  int r1 = 0;
@@ -1220,10 +1199,6 @@ namespace Color_Dithering
 	  float matrix_div = 21.7f;
 
 	  int[] color_array;
-
-	  int all_color = 0;
-
-	  int rnd = 0;
 
 	  int sub = 250;
 	  int subg = 248;

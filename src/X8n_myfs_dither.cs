@@ -208,13 +208,13 @@ namespace Color_Dithering
             if (Glbl.FS_canvas_OtherRGBRandomValue_Set == true)
             {
                 loop_y = 0;
-                while (loop_y < (long)Glbl.Image_Y_Height)
+                while (loop_y < Glbl.Image_Y_Height)
                 {
                     // y moves by width plus row each row, so every row starts the generator from a
                     // different mix.
-                    y = (y + Glbl.Image_X_Width + ((int)loop_y));
+                    y = y + Glbl.Image_X_Width + (int)loop_y;
                     loop_x = 0;
-                    while (loop_x < (long)Glbl.Image_X_Width)
+                    while (loop_x < Glbl.Image_X_Width)
                     {
                         //乱数生成
                         x ^= (x << 23);
@@ -272,11 +272,11 @@ namespace Color_Dithering
             {
                 loop_y = 0;
 
-                while (loop_y < (long)Glbl.Image_Y_Height)
+                while (loop_y < Glbl.Image_Y_Height)
                 {
-                    y = (y + Glbl.Image_X_Width + ((int)loop_y));
+                    y = y + Glbl.Image_X_Width + (int)loop_y;
                     loop_x = 0;
-                    while (loop_x < (long)Glbl.Image_X_Width)
+                    while (loop_x < Glbl.Image_X_Width)
                     {
                         //乱数生成
                         x ^= (x << 23);
@@ -333,13 +333,13 @@ namespace Color_Dithering
                 if (Math.Abs(i) % 2 == 0)
                 {
                     // i は偶数 左から右 j 右から左
-                    local_j = 0 + i;
+                    local_j = i;
                     local_i = 0;
                     local_e = 0;
                     local_x = 0;
                     // Runs height steps. Cells outside the image are skipped by the area check but
                     // still advance the position.
-                    while (local_x < (long)Glbl.Image_Y_Height)
+                    while (local_x < Glbl.Image_Y_Height)
                     {
 
                         // Arguments are (column, row). The engine is called with (row, column)
@@ -379,10 +379,10 @@ namespace Color_Dithering
                     local_j = (0 - (Glbl.Image_Y_Height - 1)) + i;
                     local_i = (Glbl.Image_Y_Height - 1);
                     local_e = 1;
-                    local_y = 0 - (int)(Glbl.Image_Y_Height - 1);
+                    local_y = 0 - (Glbl.Image_Y_Height - 1);
                     // Runs from -(height-1) to width-1, which is width+height-1 steps. That covers
                     // the longest possible diagonal in either orientation.
-                    while (local_y < (long)Glbl.Image_X_Width)
+                    while (local_y < Glbl.Image_X_Width)
                     {
                         if (bmp_area_check(local_j, local_i, 0, 0) == true)
                         {
@@ -406,7 +406,7 @@ namespace Color_Dithering
                 }
                 // Progress as a percentage plus one, e.g. i = 3, j = 6 gives 51. The last diagonal
                 // reports 101. The UI is refreshed only when the integer value changes.
-                progress_val = (int)((double)(i) / (double)j * 100 + 1);
+                progress_val = (int)((double)i / j * 100 + 1);
                 if (progress_val != previous_progress)
                 {
                     Fm1.progressTxt1_Update(progress_val);
@@ -531,7 +531,6 @@ namespace Color_Dithering
             rgb_count = 0;
             loop_cnt = 0;
 
-            byte tmp;
             int local_e = 0;
             int local_m = 0;
             int local_n = 0;
@@ -540,7 +539,7 @@ namespace Color_Dithering
             //************************
             // X8 LUT
             //************************
-            float matrix_val = 0; ;
+            float matrix_val = 0;
             // Only a default. color_max_change1/2 overwrite fs_div for every segment tested.
             fs_div = 23.6F;
 
@@ -567,14 +566,10 @@ namespace Color_Dithering
             lock (thistask)
             {
                 //上-----
-                tmp = byte_Image_Array[(bmp_mem_data.Width * j * 4) + (i * 4)];
-                color_B = tmp;
-                tmp = byte_Image_Array[(bmp_mem_data.Width * j * 4) + (i * 4) + 1];
-                color_G = tmp;
-                tmp = byte_Image_Array[(bmp_mem_data.Width * j * 4) + (i * 4) + 2];
-                color_R = tmp;
-                tmp = byte_Image_Array[(bmp_mem_data.Width * j * 4) + (i * 4) + 3];
-                color_A = tmp;
+                color_B = byte_Image_Array[(bmp_mem_data.Width * j * 4) + (i * 4)];
+                color_G = byte_Image_Array[(bmp_mem_data.Width * j * 4) + (i * 4) + 1];
+                color_R = byte_Image_Array[(bmp_mem_data.Width * j * 4) + (i * 4) + 2];
+                color_A = byte_Image_Array[(bmp_mem_data.Width * j * 4) + (i * 4) + 3];
 
                 color_A = color_A & 0xff;
                 color_R = color_R & 0xff;
@@ -598,13 +593,13 @@ namespace Color_Dithering
                     case 0:
                         // Pulls mid-tones down while leaving the ends fixed, e.g. 128 becomes
                         // 128-60 = 68, 0 stays 0 and 255 stays 255.
-                        color_R = color_R - (int)((128 - Math.Abs((128 - ((double)color_R)))) * 0.47);
-                        color_G = color_G - (int)((128 - Math.Abs((128 - ((double)color_G)))) * 0.47);
-                        color_B = color_B - (int)((128 - Math.Abs((128 - ((double)color_B)))) * 0.47);
+                        color_R = color_R - (int)((128 - Math.Abs(128 - color_R)) * 0.47);
+                        color_G = color_G - (int)((128 - Math.Abs(128 - color_G)) * 0.47);
+                        color_B = color_B - (int)((128 - Math.Abs(128 - color_B)) * 0.47);
 
-                        color_R_mono = color_R_mono - (int)((128 - Math.Abs((128 - ((double)color_R_mono)))) * 0.55);
-                        color_G_mono = color_G_mono - (int)((128 - Math.Abs((128 - ((double)color_G_mono)))) * 0.55);
-                        color_B_mono = color_B_mono - (int)((128 - Math.Abs((128 - ((double)color_B_mono)))) * 0.55);
+                        color_R_mono = color_R_mono - (int)((128 - Math.Abs(128 - color_R_mono)) * 0.55);
+                        color_G_mono = color_G_mono - (int)((128 - Math.Abs(128 - color_G_mono)) * 0.55);
+                        color_B_mono = color_B_mono - (int)((128 - Math.Abs(128 - color_B_mono)) * 0.55);
                         //PC-8801mkⅡSR
                         if (color_R > 107)
                         {
@@ -641,13 +636,13 @@ namespace Color_Dithering
                         // A power curve. The divisor above 255 keeps the base below 1, so the top
                         // of the range maps under the multiplier, e.g. 255 gives
                         // (255/260)^(1/0.54)*248 ≈ 240.
-                        color_R = (int)(Math.Pow((double)(color_R + 0) * (double)(1) / (double)(260), 1 / 0.54) * 248);
-                        color_G = (int)(Math.Pow((double)(color_G + 0) * (double)(1) / (double)(260), 1 / 0.54) * 248);
-                        color_B = (int)(Math.Pow((double)(color_B + 0) * (double)(1) / (double)(260), 1 / 0.54) * 248);
+                        color_R = (int)(Math.Pow((double)color_R / 260, 1 / 0.54) * 248);
+                        color_G = (int)(Math.Pow((double)color_G / 260, 1 / 0.54) * 248);
+                        color_B = (int)(Math.Pow((double)color_B / 260, 1 / 0.54) * 248);
 
-                        color_R_mono = (int)(Math.Pow((double)(color_R_mono + 0) * (double)(1) / (double)(232), 1 / 0.76) * 254);
-                        color_G_mono = (int)(Math.Pow((double)(color_G_mono + 0) * (double)(1) / (double)(232), 1 / 0.76) * 254);
-                        color_B_mono = (int)(Math.Pow((double)(color_B_mono + 0) * (double)(1) / (double)(232), 1 / 0.76) * 254);
+                        color_R_mono = (int)(Math.Pow((double)color_R_mono / 232, 1 / 0.76) * 254);
+                        color_G_mono = (int)(Math.Pow((double)color_G_mono / 232, 1 / 0.76) * 254);
+                        color_B_mono = (int)(Math.Pow((double)color_B_mono / 232, 1 / 0.76) * 254);
 
                         if (color_R > 107)
                         {
@@ -678,13 +673,13 @@ namespace Color_Dithering
 
                     case 2:
 
-                        color_R = (int)(Math.Pow((double)(color_R + 0) * (double)(1) / (double)(255), 1 / 0.58) * 251);
-                        color_G = (int)(Math.Pow((double)(color_G + 0) * (double)(1) / (double)(255), 1 / 0.58) * 251);
-                        color_B = (int)(Math.Pow((double)(color_B + 0) * (double)(1) / (double)(255), 1 / 0.58) * 251);
+                        color_R = (int)(Math.Pow((double)color_R / 255, 1 / 0.58) * 251);
+                        color_G = (int)(Math.Pow((double)color_G / 255, 1 / 0.58) * 251);
+                        color_B = (int)(Math.Pow((double)color_B / 255, 1 / 0.58) * 251);
 
-                        color_R_mono = (int)(Math.Pow((double)(color_R_mono + 0) / (double)(295), 1 / 0.51) * 261);
-                        color_G_mono = (int)(Math.Pow((double)(color_G_mono + 0) / (double)(295), 1 / 0.51) * 261);
-                        color_B_mono = (int)(Math.Pow((double)(color_B_mono + 0) / (double)(295), 1 / 0.51) * 261);
+                        color_R_mono = (int)(Math.Pow((double)color_R_mono / 295, 1 / 0.51) * 261);
+                        color_G_mono = (int)(Math.Pow((double)color_G_mono / 295, 1 / 0.51) * 261);
+                        color_B_mono = (int)(Math.Pow((double)color_B_mono / 295, 1 / 0.51) * 261);
 
                         //PC-8801mkⅡSR
                         if (color_R > 127)
@@ -705,13 +700,13 @@ namespace Color_Dithering
 
                     case 3:
 
-                        color_R = (int)(Math.Pow((double)(color_R + 0) * (double)(1) / (double)(258), 1 / 0.58) * 255);
-                        color_G = (int)(Math.Pow((double)(color_G + 0) * (double)(1) / (double)(258), 1 / 0.58) * 255);
-                        color_B = (int)(Math.Pow((double)(color_B + 0) * (double)(1) / (double)(258), 1 / 0.58) * 255);
+                        color_R = (int)(Math.Pow((double)color_R / 258, 1 / 0.58) * 255);
+                        color_G = (int)(Math.Pow((double)color_G / 258, 1 / 0.58) * 255);
+                        color_B = (int)(Math.Pow((double)color_B / 258, 1 / 0.58) * 255);
 
-                        color_R_mono = (int)(Math.Pow((double)(color_R_mono + 0) / (double)(265), 1 / 0.56) * 249);
-                        color_G_mono = (int)(Math.Pow((double)(color_G_mono + 0) / (double)(265), 1 / 0.56) * 249);
-                        color_B_mono = (int)(Math.Pow((double)(color_B_mono + 0) / (double)(265), 1 / 0.56) * 249);
+                        color_R_mono = (int)(Math.Pow((double)color_R_mono / 265, 1 / 0.56) * 249);
+                        color_G_mono = (int)(Math.Pow((double)color_G_mono / 265, 1 / 0.56) * 249);
+                        color_B_mono = (int)(Math.Pow((double)color_B_mono / 265, 1 / 0.56) * 249);
                         //PC-9801
                         if (color_R > 127)
                         {
@@ -729,39 +724,39 @@ namespace Color_Dithering
 
                     case 4:
 
-                        color_R = (int)(Math.Pow((double)(color_R + 0) * (double)(1) / (double)(297), 1 / 0.58) * 253);
-                        color_G = (int)(Math.Pow((double)(color_G + 0) * (double)(1) / (double)(297), 1 / 0.58) * 253);
-                        color_B = (int)(Math.Pow((double)(color_B + 0) * (double)(1) / (double)(297), 1 / 0.58) * 253);
+                        color_R = (int)(Math.Pow((double)color_R / 297, 1 / 0.58) * 253);
+                        color_G = (int)(Math.Pow((double)color_G / 297, 1 / 0.58) * 253);
+                        color_B = (int)(Math.Pow((double)color_B / 297, 1 / 0.58) * 253);
 
-                        color_R_mono = (int)(Math.Pow((double)(color_R_mono + 0) / (double)(327), 1 / 0.77) * 241);
-                        color_G_mono = (int)(Math.Pow((double)(color_G_mono + 0) / (double)(327), 1 / 0.77) * 241);
-                        color_B_mono = (int)(Math.Pow((double)(color_B_mono + 0) / (double)(327), 1 / 0.77) * 241);
+                        color_R_mono = (int)(Math.Pow((double)color_R_mono / 327, 1 / 0.77) * 241);
+                        color_G_mono = (int)(Math.Pow((double)color_G_mono / 327, 1 / 0.77) * 241);
+                        color_B_mono = (int)(Math.Pow((double)color_B_mono / 327, 1 / 0.77) * 241);
 
                         break;
 
                     case 5:
 
                         // The +0.2 offset keeps Math.Pow's base above zero for black input.
-                        color_R = (int)(Math.Pow((double)(color_R + 0.2) * (double)(1) / (double)(270), 1 / 0.68) * 233);
-                        color_G = (int)(Math.Pow((double)(color_G + 0.2) * (double)(1) / (double)(270), 1 / 0.68) * 233);
-                        color_B = (int)(Math.Pow((double)(color_B + 0.2) * (double)(1) / (double)(270), 1 / 0.68) * 233);
+                        color_R = (int)(Math.Pow((color_R + 0.2) / 270, 1 / 0.68) * 233);
+                        color_G = (int)(Math.Pow((color_G + 0.2) / 270, 1 / 0.68) * 233);
+                        color_B = (int)(Math.Pow((color_B + 0.2) / 270, 1 / 0.68) * 233);
 
-                        color_R_mono = (int)(Math.Pow((double)(color_R_mono + 0.1) / (double)(277), 1 / 1.13) * 246);
-                        color_G_mono = (int)(Math.Pow((double)(color_G_mono + 0.1) / (double)(277), 1 / 1.13) * 246);
-                        color_B_mono = (int)(Math.Pow((double)(color_B_mono + 0.1) / (double)(277), 1 / 1.13) * 246);
+                        color_R_mono = (int)(Math.Pow((color_R_mono + 0.1) / 277, 1 / 1.13) * 246);
+                        color_G_mono = (int)(Math.Pow((color_G_mono + 0.1) / 277, 1 / 1.13) * 246);
+                        color_B_mono = (int)(Math.Pow((color_B_mono + 0.1) / 277, 1 / 1.13) * 246);
 
                         break;
 
                     default:
 
 
-                        color_R = color_R - (int)((128 - Math.Abs((128 - ((double)color_R)))) * 0.51);
-                        color_G = color_G - (int)((128 - Math.Abs((128 - ((double)color_G)))) * 0.51);
-                        color_B = color_B - (int)((128 - Math.Abs((128 - ((double)color_B)))) * 0.51);
+                        color_R = color_R - (int)((128 - Math.Abs(128 - color_R)) * 0.51);
+                        color_G = color_G - (int)((128 - Math.Abs(128 - color_G)) * 0.51);
+                        color_B = color_B - (int)((128 - Math.Abs(128 - color_B)) * 0.51);
 
-                        color_R_mono = color_R_mono - (int)((128 - Math.Abs((128 - ((double)color_R_mono)))) * 0.55);
-                        color_G_mono = color_G_mono - (int)((128 - Math.Abs((128 - ((double)color_G_mono)))) * 0.55);
-                        color_B_mono = color_B_mono - (int)((128 - Math.Abs((128 - ((double)color_B_mono)))) * 0.55);
+                        color_R_mono = color_R_mono - (int)((128 - Math.Abs(128 - color_R_mono)) * 0.55);
+                        color_G_mono = color_G_mono - (int)((128 - Math.Abs(128 - color_G_mono)) * 0.55);
+                        color_B_mono = color_B_mono - (int)((128 - Math.Abs(128 - color_B_mono)) * 0.55);
                         break;
 
 
@@ -1327,7 +1322,7 @@ namespace Color_Dithering
                         {
                             // Only a sixth of the accumulated error is carried here, using integer
                             // division, e.g. accumulated 20 adds 3.
-                            diff_R = (int)(color_R - min_color + line_r1[local_j, local_i] / 6);
+                            diff_R = color_R - min_color + line_r1[local_j, local_i] / 6;
 
                             color_R = Glbl.X8n_PAINT_COLOR_R(k);
                         }
@@ -1339,7 +1334,7 @@ namespace Color_Dithering
 
                         if (max_color >= color_G + line_g1[local_j, local_i] && color_G + line_g1[local_j, local_i] >= min_color)
                         {
-                            diff_G = (int)(color_G - min_color + line_g1[local_j, local_i] / 6);
+                            diff_G = color_G - min_color + line_g1[local_j, local_i] / 6;
                             color_G = Glbl.X8n_PAINT_COLOR_G(k);
                         }
                         else
@@ -1350,7 +1345,7 @@ namespace Color_Dithering
 
                         if (max_color >= color_B + line_b1[local_j, local_i] && color_B + line_b1[local_j, local_i] >= min_color)
                         {
-                            diff_B = (int)(color_B - min_color + line_b1[local_j, local_i] / 6);
+                            diff_B = color_B - min_color + line_b1[local_j, local_i] / 6;
                             color_B = Glbl.X8n_PAINT_COLOR_B(k);
                         }
                         else
@@ -1388,7 +1383,7 @@ namespace Color_Dithering
                     {
                         if (max_color >= color_R + line_r1[local_j, local_i] && color_R + line_r1[local_j, local_i] >= min_color)
                         {
-                            diff_R = (int)(color_R - min_color + line_r1[local_j, local_i] / 2);
+                            diff_R = color_R - min_color + line_r1[local_j, local_i] / 2;
                             color_R = Glbl.X8n_PAINT_COLOR_R(k);
                         }
                         else
@@ -1399,7 +1394,7 @@ namespace Color_Dithering
 
                         if (max_color >= color_G + line_g1[local_j, local_i] && color_G + line_g1[local_j, local_i] >= min_color)
                         {
-                            diff_G = (int)(color_G - min_color + line_g1[local_j, local_i] / 2);
+                            diff_G = color_G - min_color + line_g1[local_j, local_i] / 2;
                             color_G = Glbl.X8n_PAINT_COLOR_G(k);
                         }
                         else
@@ -1410,7 +1405,7 @@ namespace Color_Dithering
 
                         if (max_color >= color_B + line_b1[local_j, local_i] && color_B + line_b1[local_j, local_i] >= min_color)
                         {
-                            diff_B = (int)(color_B - min_color + line_b1[local_j, local_i] / 2);
+                            diff_B = color_B - min_color + line_b1[local_j, local_i] / 2;
                             color_B = Glbl.X8n_PAINT_COLOR_B(k);
                         }
                         else

@@ -162,17 +162,17 @@ namespace Color_Dithering
                                 color_B_mono = (int)(Math.Pow(((color_B_mono + 4) / 256.0), 0.5780346820809249) * 255);
                                 break;
                             case 2:
-                                color_R = (int)(Math.Pow(((color_R + 1) * 1.0) / 256.0, 1.7241379310344829) * 255);
-                                color_G = (int)(Math.Pow(((color_G + 1) * 1.0) / 256.0, 1.7241379310344829) * 255);
-                                color_B = (int)(Math.Pow(((color_B + 1) * 1.0) / 256.0, 1.7241379310344829) * 255);
+                                color_R = (int)(Math.Pow((color_R + 1) / 256.0, 1.7241379310344829) * 255);
+                                color_G = (int)(Math.Pow((color_G + 1) / 256.0, 1.7241379310344829) * 255);
+                                color_B = (int)(Math.Pow((color_B + 1) / 256.0, 1.7241379310344829) * 255);
                                 color_R_mono = (int)(Math.Pow(((color_R_mono + 0.1) / 256.0), 0.42194092827004215) * 255);
                                 color_G_mono = (int)(Math.Pow(((color_G_mono + 0.1) / 256.0), 0.42194092827004215) * 255);
                                 color_B_mono = (int)(Math.Pow(((color_B_mono + 0.1) / 256.0), 0.42194092827004215) * 255);
                                 break;
                             case 3:
-                                color_R = (int)(Math.Pow(((color_R + 1) * 1.0) / 256.0, 1.8867924528301885) * 255);
-                                color_G = (int)(Math.Pow(((color_G + 1) * 1.0) / 256.0, 1.8867924528301885) * 255);
-                                color_B = (int)(Math.Pow(((color_B + 1) * 1.0) / 256.0, 1.8867924528301885) * 255);
+                                color_R = (int)(Math.Pow((color_R + 1) / 256.0, 1.8867924528301885) * 255);
+                                color_G = (int)(Math.Pow((color_G + 1) / 256.0, 1.8867924528301885) * 255);
+                                color_B = (int)(Math.Pow((color_B + 1) / 256.0, 1.8867924528301885) * 255);
                                 color_R_mono = (int)(Math.Pow(((color_R_mono + 1) / 256.0), 0.6134969325153374) * 255);
                                 color_G_mono = (int)(Math.Pow(((color_G_mono + 1) / 256.0), 0.6134969325153374) * 255);
                                 color_B_mono = (int)(Math.Pow(((color_B_mono + 1) / 256.0), 0.6134969325153374) * 255);
@@ -186,9 +186,9 @@ namespace Color_Dithering
                                 color_B_mono = (int)(Math.Pow(((color_B_mono + 5) / 256.0), 0.7518796992481203) * 255);
                                 break;
                             case 5:
-                                color_R = (int)(Math.Pow(((color_R + 0.2) * 1.0) / 256.0, 1.639344262295082) * 267);
-                                color_G = (int)(Math.Pow(((color_G + 0.2) * 1.0) / 256.0, 1.639344262295082) * 267);
-                                color_B = (int)(Math.Pow(((color_B + 0.2) * 1.0) / 256.0, 1.639344262295082) * 267);
+                                color_R = (int)(Math.Pow((color_R + 0.2) / 256.0, 1.639344262295082) * 267);
+                                color_G = (int)(Math.Pow((color_G + 0.2) / 256.0, 1.639344262295082) * 267);
+                                color_B = (int)(Math.Pow((color_B + 0.2) / 256.0, 1.639344262295082) * 267);
                                 color_R_mono = (int)(Math.Pow(((color_R_mono + 0.1) / 256.0), 0.5235602094240838) * 257);
                                 color_G_mono = (int)(Math.Pow(((color_G_mono + 0.1) / 256.0), 0.5235602094240838) * 257);
                                 color_B_mono = (int)(Math.Pow(((color_B_mono + 0.1) / 256.0), 0.5235602094240838) * 257);
@@ -197,12 +197,12 @@ namespace Color_Dithering
                             // 128 loses (int)(128*0.51)=65 and becomes 63, while 0 and 255 are
                             // unchanged.
                             default:
-                                color_R -= (int)((128 - Math.Abs(128 - (color_R * 1.0))) * 0.51);
-                                color_G -= (int)((128 - Math.Abs(128 - (color_G * 1.0))) * 0.51);
-                                color_B -= (int)((128 - Math.Abs(128 - (color_B * 1.0))) * 0.51);
-                                color_R_mono -= (int)((128 - Math.Abs(128 - (color_R_mono * 1.0))) * 0.55);
-                                color_G_mono -= (int)((128 - Math.Abs(128 - (color_G_mono * 1.0))) * 0.55);
-                                color_B_mono -= (int)((128 - Math.Abs(128 - (color_B_mono * 1.0))) * 0.55);
+                                color_R -= (int)((128 - Math.Abs(128 - color_R)) * 0.51);
+                                color_G -= (int)((128 - Math.Abs(128 - color_G)) * 0.51);
+                                color_B -= (int)((128 - Math.Abs(128 - color_B)) * 0.51);
+                                color_R_mono -= (int)((128 - Math.Abs(128 - color_R_mono)) * 0.55);
+                                color_G_mono -= (int)((128 - Math.Abs(128 - color_G_mono)) * 0.55);
+                                color_B_mono -= (int)((128 - Math.Abs(128 - color_B_mono)) * 0.55);
                                 break;
                         }
                         // The two halves of each branch use the same formula, so the >=128 and
@@ -234,7 +234,7 @@ namespace Color_Dithering
                         }
                         // This is the pattern threshold for this pixel, which repeats every 16
                         // pixels in both directions.
-                        x16_value = (int)(Glbl.X16_PATTERN_DITHER1((i % 16), (j % 16)) * 1);
+                        x16_value = Glbl.X16_PATTERN_DITHER1(i % 16, j % 16);
 
                         // The clamp to 0..255 is applied after both the curve and the gamma step,
                         // because either one can push a value out of range.
@@ -294,19 +294,19 @@ namespace Color_Dithering
                                     color_B -= (int)((128 - Math.Abs(128 - color_B)) * (Glbl.Gamma_Pluse_or_Minus + 0.88) * 0.03);
                                     if ((((min_color) + x16_color) < color_R) && (color_R < ((max_color) + x16_color)))
                                     {
-                                        color_R = (int)((color_R - (min_color)) * 0.28 + (x16_color * 0.37) + min_color + 0);
+                                        color_R = (int)((color_R - (min_color)) * 0.28 + (x16_color * 0.37) + min_color);
                                         color_R = color_R - (color_R % 2);
                                         color_R_diff++;
                                     }
                                     if ((((min_color) + x16_color) < color_G) && (color_G < ((max_color) + x16_color)))
                                     {
-                                        color_G = (int)((color_G - (min_color)) * 0.28 + (x16_color * 0.37) + min_color + 0);
+                                        color_G = (int)((color_G - (min_color)) * 0.28 + (x16_color * 0.37) + min_color);
                                         color_G = color_G - (color_G % 2);
                                         color_G_diff++;
                                     }
                                     if ((((min_color) + x16_color) < color_B) && (color_B < ((max_color) + x16_color)))
                                     {
-                                        color_B = (int)((color_B - (min_color)) * 0.28 + (x16_color * 0.37) + min_color + 0);
+                                        color_B = (int)((color_B - (min_color)) * 0.28 + (x16_color * 0.37) + min_color);
                                         color_B = color_B - (color_B % 2);
                                         color_B_diff++;
                                     }
@@ -327,7 +327,7 @@ namespace Color_Dithering
                                     // before it is compared with the threshold. For example, with
                                     // max_color 127, 255/128 is about 1.99, so a channel of 64
                                     // scores 127 minus the carried error.
-                                    if ((int)((255.0f / (max_color + 1)) * color_R) - (color_R_diff / 1) >= (x16_color))
+                                    if ((int)((255.0f / (max_color + 1)) * color_R) - color_R_diff >= (x16_color))
                                     {
                                         // When the channel takes palette entry k, the gap between
                                         // the target and the chosen entry becomes that channel's
@@ -350,7 +350,7 @@ namespace Color_Dithering
                                         { color_R_diff = (color_R + color_R_diff); }
                                         color_R = 0;
                                     }
-                                    if ((int)((255.0f / (max_color + 1)) * color_G) - (color_G_diff / 1) >= (x16_color))
+                                    if ((int)((255.0f / (max_color + 1)) * color_G) - color_G_diff >= (x16_color))
                                     {
                                         if (Glbl.X16_PAINT_COLOR_G(k) > (color_G - color_G_diff))
                                         { color_G_diff = ((Glbl.X16_PAINT_COLOR_G(k) - color_G - color_G_diff) * -1); }
@@ -367,7 +367,7 @@ namespace Color_Dithering
                                         { color_G_diff = (color_G + color_G_diff); }
                                         color_G = 0;
                                     }
-                                    if ((int)((255.0f / (max_color + 1)) * color_B) - (color_B_diff / 1) >= (x16_color))
+                                    if ((int)((255.0f / (max_color + 1)) * color_B) - color_B_diff >= (x16_color))
                                     {
                                         if (Glbl.X16_PAINT_COLOR_B(k) > (color_B - color_B_diff))
                                         { color_B_diff = ((Glbl.X16_PAINT_COLOR_B(k) - color_B - color_B_diff) * -1); }
@@ -577,7 +577,7 @@ namespace Color_Dithering
                 }));
                 // This maps the row index to a 1..101 percentage. For example, with a height of
                 // 201, row 100 gives 50+1=51.
-                e = (int)(((double)j / (double)(Glbl.Image_Y_Height - 1)) * 100.0d + 1.0d);
+                e = (int)((double)j / (Glbl.Image_Y_Height - 1) * 100.0d + 1.0d);
                 if (e != a) { Fm1.progressTxt1_Update(e); Fm1.progressBar1_Update(e); a = e; }
             }
 

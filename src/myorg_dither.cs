@@ -413,7 +413,7 @@ namespace Color_Dithering
 		}
 
 		// Percent done, offset by 1. For example, i = 0 reports 1, and i = k1 reports 101.
-		ky_prev = (int)(((double)i / (double)k1) * 100 + 1);
+		ky_prev = (int)((double)i / k1 * 100 + 1);
 
 		if (ky_prev != progress_old)
 		{
@@ -599,9 +599,9 @@ namespace Color_Dithering
 	  r3 = 0;
 
 	  // r1..r3 computed here are overwritten before any use in this method.
-	  r1 = r - (int)(Math.Sqrt((double)r) - r) * r13;
-	  r2 = g - (int)(Math.Sqrt((double)g) - g) * g13;
-	  r3 = c11 - (int)(Math.Sqrt((double)c11) - c11) * b13;
+	  r1 = r - (int)(Math.Sqrt(r) - r) * r13;
+	  r2 = g - (int)(Math.Sqrt(g) - g) * g13;
+	  r3 = c11 - (int)(Math.Sqrt(c11) - c11) * b13;
 
 
 	  if (color_mode == 1)
@@ -713,7 +713,7 @@ namespace Color_Dithering
 		  }
 		  else
 		  {
-			er = (int)(r + line_r1[j, i] - (r13 / 8));
+			er = r + line_r1[j, i] - (r13 / 8);
 			r = 0;
 		  }
 
@@ -724,7 +724,7 @@ namespace Color_Dithering
 		  }
 		  else
 		  {
-			eg = (int)(g + line_g1[j, i] - (g13 / 8));
+			eg = g + line_g1[j, i] - (g13 / 8);
 			g = 0;
 		  }
 
@@ -735,7 +735,7 @@ namespace Color_Dithering
 		  }
 		  else
 		  {
-			eb = (int)(c11 + line_b1[j, i] - (b13 / 8));
+			eb = c11 + line_b1[j, i] - (b13 / 8);
 			c11 = 0;
 		  }
 
@@ -770,7 +770,7 @@ namespace Color_Dithering
 			  }
 			  else
 			  {
-				er = (int)(r / 2 + line_r1[j, i] - 4);
+				er = r / 2 + line_r1[j, i] - 4;
 			  }
 
 			  r = 0;
@@ -789,7 +789,7 @@ namespace Color_Dithering
 			  }
 			  else
 			  {
-				eg = (int)(g / 2 + line_g1[j, i] - 4);
+				eg = g / 2 + line_g1[j, i] - 4;
 			  }
 
 			  g = 0;
@@ -804,11 +804,11 @@ namespace Color_Dithering
 			{
 			  if (c11 > 2)
 			  {
-				eb = (int)(c11 + line_b1[j, i] + 37);
+				eb = c11 + line_b1[j, i] + 37;
 			  }
 			  else
 			  {
-				eb = (int)(c11 / 2 + line_b1[j, i] - 4);
+				eb = c11 / 2 + line_b1[j, i] - 4;
 			  }
 
 			  c11 = 0;
@@ -836,9 +836,9 @@ namespace Color_Dithering
 				{
 				  // Convert.ToInt32 rounds to nearest with banker's rounding, so small errors can
 				  // vanish.
-				  line_r1[j + row - 3, i + col - 3] = line_r1[j + row - 3, i + col - 3] + Convert.ToInt32((float)er / matrix_div * fs_matrix_manbun);//to_right
-				  line_g1[j + row - 3, i + col - 3] = line_g1[j + row - 3, i + col - 3] + Convert.ToInt32((float)eg / matrix_div * fs_matrix_manbun);
-				  line_b1[j + row - 3, i + col - 3] = line_b1[j + row - 3, i + col - 3] + Convert.ToInt32((float)eb / matrix_div * fs_matrix_manbun);
+				  line_r1[j + row - 3, i + col - 3] = line_r1[j + row - 3, i + col - 3] + Convert.ToInt32(er / matrix_div * fs_matrix_manbun);//to_right
+				  line_g1[j + row - 3, i + col - 3] = line_g1[j + row - 3, i + col - 3] + Convert.ToInt32(eg / matrix_div * fs_matrix_manbun);
+				  line_b1[j + row - 3, i + col - 3] = line_b1[j + row - 3, i + col - 3] + Convert.ToInt32(eb / matrix_div * fs_matrix_manbun);
 				}
 			  }
 			}
@@ -859,9 +859,9 @@ namespace Color_Dithering
 
 				if (bmp_area_check(i + col - 3, j + row - 3, 0, 0))
 				{
-				  line_r1[j + row - 3, i + col - 3] = line_r1[j + row - 3, i + col - 3] + Convert.ToInt32((float)er / matrix_div * fs_matrix_manbun);//to_right
-				  line_g1[j + row - 3, i + col - 3] = line_g1[j + row - 3, i + col - 3] + Convert.ToInt32((float)eg / matrix_div * fs_matrix_manbun);
-				  line_b1[j + row - 3, i + col - 3] = line_b1[j + row - 3, i + col - 3] + Convert.ToInt32((float)eb / matrix_div * fs_matrix_manbun);
+				  line_r1[j + row - 3, i + col - 3] = line_r1[j + row - 3, i + col - 3] + Convert.ToInt32(er / matrix_div * fs_matrix_manbun);//to_right
+				  line_g1[j + row - 3, i + col - 3] = line_g1[j + row - 3, i + col - 3] + Convert.ToInt32(eg / matrix_div * fs_matrix_manbun);
+				  line_b1[j + row - 3, i + col - 3] = line_b1[j + row - 3, i + col - 3] + Convert.ToInt32(eb / matrix_div * fs_matrix_manbun);
 				}
 			  }
 			}
@@ -900,7 +900,7 @@ namespace Color_Dithering
 		  }
 		  else
 		  {
-			er = (int)(r + line_r1[j, i] - (r13 / 8));
+			er = r + line_r1[j, i] - (r13 / 8);
 			r = 0;
 		  }
 
@@ -911,7 +911,7 @@ namespace Color_Dithering
 		  }
 		  else
 		  {
-			eg = (int)(g + line_g1[j, i] - (g13 / 8));
+			eg = g + line_g1[j, i] - (g13 / 8);
 			g = 0;
 		  }
 
@@ -922,7 +922,7 @@ namespace Color_Dithering
 		  }
 		  else
 		  {
-			eb = (int)(c11 + line_b1[j, i] - (b13 / 8));
+			eb = c11 + line_b1[j, i] - (b13 / 8);
 			c11 = 0;
 		  }
 
@@ -955,7 +955,7 @@ namespace Color_Dithering
 			  }
 			  else
 			  {
-				er = (int)(r / 2 + line_r1[j, i] - 4);
+				er = r / 2 + line_r1[j, i] - 4;
 			  }
 
 			  r = 0;
@@ -974,7 +974,7 @@ namespace Color_Dithering
 			  }
 			  else
 			  {
-				eg = (int)(g / 2 + line_g1[j, i] - 4);
+				eg = g / 2 + line_g1[j, i] - 4;
 			  }
 
 			  g = 0;
@@ -989,11 +989,11 @@ namespace Color_Dithering
 			{
 			  if (c11 > 2)
 			  {
-				eb = (int)(c11 + line_b1[j, i] + 37);
+				eb = c11 + line_b1[j, i] + 37;
 			  }
 			  else
 			  {
-				eb = (int)(c11 / 2 + line_b1[j, i] - 4);
+				eb = c11 / 2 + line_b1[j, i] - 4;
 			  }
 
 			  c11 = 0;
@@ -1018,9 +1018,9 @@ namespace Color_Dithering
 
 				if (bmp_area_check(i + col - 3, j + row - 3, 0, 0))
 				{
-				  line_r1[j + row - 3, i + col - 3] = line_r1[j + row - 3, i + col - 3] + Convert.ToInt32((float)er / matrix_div * fs_matrix_manbun);//to_right
-				  line_g1[j + row - 3, i + col - 3] = line_g1[j + row - 3, i + col - 3] + Convert.ToInt32((float)eg / matrix_div * fs_matrix_manbun);
-				  line_b1[j + row - 3, i + col - 3] = line_b1[j + row - 3, i + col - 3] + Convert.ToInt32((float)eb / matrix_div * fs_matrix_manbun);
+				  line_r1[j + row - 3, i + col - 3] = line_r1[j + row - 3, i + col - 3] + Convert.ToInt32(er / matrix_div * fs_matrix_manbun);//to_right
+				  line_g1[j + row - 3, i + col - 3] = line_g1[j + row - 3, i + col - 3] + Convert.ToInt32(eg / matrix_div * fs_matrix_manbun);
+				  line_b1[j + row - 3, i + col - 3] = line_b1[j + row - 3, i + col - 3] + Convert.ToInt32(eb / matrix_div * fs_matrix_manbun);
 				}
 			  }
 			}
@@ -1039,9 +1039,9 @@ namespace Color_Dithering
 
 				if (bmp_area_check(i + col - 3, j + row - 3, 0, 0))
 				{
-				  line_r1[j + row - 3, i + col - 3] = line_r1[j + row - 3, i + col - 3] + Convert.ToInt32((float)er / matrix_div * fs_matrix_manbun);//to_right
-				  line_g1[j + row - 3, i + col - 3] = line_g1[j + row - 3, i + col - 3] + Convert.ToInt32((float)eg / matrix_div * fs_matrix_manbun);
-				  line_b1[j + row - 3, i + col - 3] = line_b1[j + row - 3, i + col - 3] + Convert.ToInt32((float)eb / matrix_div * fs_matrix_manbun);
+				  line_r1[j + row - 3, i + col - 3] = line_r1[j + row - 3, i + col - 3] + Convert.ToInt32(er / matrix_div * fs_matrix_manbun);//to_right
+				  line_g1[j + row - 3, i + col - 3] = line_g1[j + row - 3, i + col - 3] + Convert.ToInt32(eg / matrix_div * fs_matrix_manbun);
+				  line_b1[j + row - 3, i + col - 3] = line_b1[j + row - 3, i + col - 3] + Convert.ToInt32(eb / matrix_div * fs_matrix_manbun);
 				}
 			  }
 			}
@@ -1551,17 +1551,17 @@ namespace Color_Dithering
 		  {
 			if (r > Glo_x.FS_8color_Dither_Dark_Threshold)
 			{
-			  r = (int)((Math.Pow(r - Glo_x.FS_8color_Dither_Dark_Threshold, 2.0d) / 250.0f * 1) + Glo_x.FS_8color_Dither_Dark_Threshold);
+			  r = (int)((Math.Pow(r - Glo_x.FS_8color_Dither_Dark_Threshold, 2.0d) / 250.0f) + Glo_x.FS_8color_Dither_Dark_Threshold);
 			}
 
 			if (g > Glo_x.FS_8color_Dither_Dark_Threshold)
 			{
-			  g = (int)((Math.Pow(g - Glo_x.FS_8color_Dither_Dark_Threshold, 2.0d) / 250.0f * 1) + Glo_x.FS_8color_Dither_Dark_Threshold);
+			  g = (int)((Math.Pow(g - Glo_x.FS_8color_Dither_Dark_Threshold, 2.0d) / 250.0f) + Glo_x.FS_8color_Dither_Dark_Threshold);
 			}
 
 			if (b > Glo_x.FS_8color_Dither_Dark_Threshold)
 			{
-			  b = (int)((Math.Pow(b - Glo_x.FS_8color_Dither_Dark_Threshold, 2.0d) / 250.0f * 1) + Glo_x.FS_8color_Dither_Dark_Threshold);
+			  b = (int)((Math.Pow(b - Glo_x.FS_8color_Dither_Dark_Threshold, 2.0d) / 250.0f) + Glo_x.FS_8color_Dither_Dark_Threshold);
 			}
 		  }
 		  else
@@ -1740,9 +1740,9 @@ namespace Color_Dithering
 
 				if (bmp_area_check(i + col - 3, j + row - 3, rg, row))
 				{
-				  line_r1[j + row - 3, i + col - 3] = line_r1[j + row - 3, i + col - 3] + Convert.ToInt32((float)er / matrix_div * fs_matrix_manbun);//to_right
-				  line_g1[j + row - 3, i + col - 3] = line_g1[j + row - 3, i + col - 3] + Convert.ToInt32((float)eg / matrix_div * fs_matrix_manbun);
-				  line_b1[j + row - 3, i + col - 3] = line_b1[j + row - 3, i + col - 3] + Convert.ToInt32((float)eb / matrix_div * fs_matrix_manbun);
+				  line_r1[j + row - 3, i + col - 3] = line_r1[j + row - 3, i + col - 3] + Convert.ToInt32(er / matrix_div * fs_matrix_manbun);//to_right
+				  line_g1[j + row - 3, i + col - 3] = line_g1[j + row - 3, i + col - 3] + Convert.ToInt32(eg / matrix_div * fs_matrix_manbun);
+				  line_b1[j + row - 3, i + col - 3] = line_b1[j + row - 3, i + col - 3] + Convert.ToInt32(eb / matrix_div * fs_matrix_manbun);
 				}
 			  }
 			}
@@ -1761,9 +1761,9 @@ namespace Color_Dithering
 
 				if (bmp_area_check(i + col - 3, j + row - 3, rg, row))
 				{
-				  line_r1[j + row - 3, i + col - 3] = line_r1[j + row - 3, i + col - 3] + Convert.ToInt32((float)er / matrix_div * fs_matrix_manbun);//to_right
-				  line_g1[j + row - 3, i + col - 3] = line_g1[j + row - 3, i + col - 3] + Convert.ToInt32((float)eg / matrix_div * fs_matrix_manbun);
-				  line_b1[j + row - 3, i + col - 3] = line_b1[j + row - 3, i + col - 3] + Convert.ToInt32((float)eb / matrix_div * fs_matrix_manbun);
+				  line_r1[j + row - 3, i + col - 3] = line_r1[j + row - 3, i + col - 3] + Convert.ToInt32(er / matrix_div * fs_matrix_manbun);//to_right
+				  line_g1[j + row - 3, i + col - 3] = line_g1[j + row - 3, i + col - 3] + Convert.ToInt32(eg / matrix_div * fs_matrix_manbun);
+				  line_b1[j + row - 3, i + col - 3] = line_b1[j + row - 3, i + col - 3] + Convert.ToInt32(eb / matrix_div * fs_matrix_manbun);
 				}
 			  }
 			}
@@ -1789,9 +1789,9 @@ namespace Color_Dithering
 
 				if (bmp_area_check(i + col - 3, j + row - 3, rg, row))
 				{
-				  line_r1[j + row - 3, i + col - 3] = line_r1[j + row - 3, i + col - 3] + Convert.ToInt32((float)er / matrix_div * fs_matrix_manbun);//to_right
-				  line_g1[j + row - 3, i + col - 3] = line_g1[j + row - 3, i + col - 3] + Convert.ToInt32((float)eg / matrix_div * fs_matrix_manbun);
-				  line_b1[j + row - 3, i + col - 3] = line_b1[j + row - 3, i + col - 3] + Convert.ToInt32((float)eb / matrix_div * fs_matrix_manbun);
+				  line_r1[j + row - 3, i + col - 3] = line_r1[j + row - 3, i + col - 3] + Convert.ToInt32(er / matrix_div * fs_matrix_manbun);//to_right
+				  line_g1[j + row - 3, i + col - 3] = line_g1[j + row - 3, i + col - 3] + Convert.ToInt32(eg / matrix_div * fs_matrix_manbun);
+				  line_b1[j + row - 3, i + col - 3] = line_b1[j + row - 3, i + col - 3] + Convert.ToInt32(eb / matrix_div * fs_matrix_manbun);
 				}
 			  }
 			}
@@ -1811,9 +1811,9 @@ namespace Color_Dithering
 
 				if (bmp_area_check(i + col - 3, j + row - 3, rg, row))
 				{
-				  line_r1[j + row - 3, i + col - 3] = line_r1[j + row - 3, i + col - 3] + Convert.ToInt32((float)er / matrix_div * fs_matrix_manbun);//to_right
-				  line_g1[j + row - 3, i + col - 3] = line_g1[j + row - 3, i + col - 3] + Convert.ToInt32((float)eg / matrix_div * fs_matrix_manbun);
-				  line_b1[j + row - 3, i + col - 3] = line_b1[j + row - 3, i + col - 3] + Convert.ToInt32((float)eb / matrix_div * fs_matrix_manbun);
+				  line_r1[j + row - 3, i + col - 3] = line_r1[j + row - 3, i + col - 3] + Convert.ToInt32(er / matrix_div * fs_matrix_manbun);//to_right
+				  line_g1[j + row - 3, i + col - 3] = line_g1[j + row - 3, i + col - 3] + Convert.ToInt32(eg / matrix_div * fs_matrix_manbun);
+				  line_b1[j + row - 3, i + col - 3] = line_b1[j + row - 3, i + col - 3] + Convert.ToInt32(eb / matrix_div * fs_matrix_manbun);
 				}
 			  }
 			}

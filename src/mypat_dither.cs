@@ -112,9 +112,9 @@ namespace Color_Dithering
                         // leaves a value unchanged; at +1 the exponent is 1.2 and 128 becomes 255
                         // × 0.502^1.2 ≈ 111. Inputs of 0 and 255 map to themselves for any
                         // exponent.
-                        color_R = (int)(255.00 * Math.Pow((double)color_R / 255.00, 1.00 + ((double)Glbl.Gamma_Pluse_or_Minus * 0.20)));
-                        color_G = (int)(255.00 * Math.Pow((double)color_G / 255.00, 1.00 + ((double)Glbl.Gamma_Pluse_or_Minus * 0.20)));
-                        color_B = (int)(255.00 * Math.Pow((double)color_B / 255.00, 1.00 + ((double)Glbl.Gamma_Pluse_or_Minus * 0.20)));
+                        color_R = (int)(255.00 * Math.Pow(color_R / 255.00, 1.00 + (Glbl.Gamma_Pluse_or_Minus * 0.20)));
+                        color_G = (int)(255.00 * Math.Pow(color_G / 255.00, 1.00 + (Glbl.Gamma_Pluse_or_Minus * 0.20)));
+                        color_B = (int)(255.00 * Math.Pow(color_B / 255.00, 1.00 + (Glbl.Gamma_Pluse_or_Minus * 0.20)));
 
                         // Every path here reads the same matrix cell, so the halving option does
                         // not change the threshold source.
@@ -142,7 +142,7 @@ namespace Color_Dithering
                         // Inverts and compresses into a per-pixel threshold. Spread 0 gives 102 +
                         // 144 + 5.95 = 251, and spread 255 gives 102 + 144 − 145.35 + 5.95 ≈ 106.
                         // A low matrix cell therefore needs a brighter channel to light.
-                        pat_val = (int)(102.00 + (144.00 - (double)pat_val * 0.57) + fs_div * 3.50);
+                        pat_val = (int)(102.00 + (144.00 - pat_val * 0.57) + fs_div * 3.50);
 
                         // Snaps near-full and near-zero channels so they stay solid instead of
                         // dithering into speckles. These snaps must run before the branch tests,
@@ -1603,7 +1603,7 @@ namespace Color_Dithering
                 }));
                 // Maps the row index to 1..101. For example, with a height of 101, row 50 gives 51
                 // and the last row gives 101. Only changes are reported, to limit form updates.
-                percent = (int)((double)j / (double)(Glbl.Image_Y_Height - 1) * 100.00 + 1.00);
+                percent = (int)((double)j / (Glbl.Image_Y_Height - 1) * 100.00 + 1.00);
                 if (percent != percent_old)
                 {
                     Fm1.progressTxt1_Update(percent);
@@ -1717,15 +1717,15 @@ namespace Color_Dithering
                             // Both branches apply the same curve. The exponent grows as a channel
                             // darkens: 1 + (G + 7.5) × (0.04 + (255 − c) × 0.00022). With G = 0
                             // and c = 128 it is 1 + 7.5 × 0.068 ≈ 1.51, giving about 90.
-                            color_R = (int)(255.00 * Math.Pow((double)color_R / 255.00, 1.00 + ((double)(Glbl.Gamma_Pluse_or_Minus + 7.50) * (0.04 + (255.00 - (double)color_R) * 0.00022))));
-                            color_G = (int)(255.00 * Math.Pow((double)color_G / 255.00, 1.00 + ((double)(Glbl.Gamma_Pluse_or_Minus + 7.50) * (0.04 + (255.00 - (double)color_G) * 0.00022))));
-                            color_B = (int)(255.00 * Math.Pow((double)color_B / 255.00, 1.00 + ((double)(Glbl.Gamma_Pluse_or_Minus + 7.50) * (0.04 + (255.00 - (double)color_B) * 0.00022))));
+                            color_R = (int)(255.00 * Math.Pow(color_R / 255.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 7.50) * (0.04 + (255.00 - color_R) * 0.00022))));
+                            color_G = (int)(255.00 * Math.Pow(color_G / 255.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 7.50) * (0.04 + (255.00 - color_G) * 0.00022))));
+                            color_B = (int)(255.00 * Math.Pow(color_B / 255.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 7.50) * (0.04 + (255.00 - color_B) * 0.00022))));
                         }
                         else
                         {
-                            color_R = (int)(255.00 * Math.Pow((double)color_R / 255.00, 1.00 + ((double)(Glbl.Gamma_Pluse_or_Minus + 7.50) * (0.04 + (255.00 - (double)color_R) * 0.00022))));
-                            color_G = (int)(255.00 * Math.Pow((double)color_G / 255.00, 1.00 + ((double)(Glbl.Gamma_Pluse_or_Minus + 7.50) * (0.04 + (255.00 - (double)color_G) * 0.00022))));
-                            color_B = (int)(255.00 * Math.Pow((double)color_B / 255.00, 1.00 + ((double)(Glbl.Gamma_Pluse_or_Minus + 7.50) * (0.04 + (255.00 - (double)color_B) * 0.00022))));
+                            color_R = (int)(255.00 * Math.Pow(color_R / 255.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 7.50) * (0.04 + (255.00 - color_R) * 0.00022))));
+                            color_G = (int)(255.00 * Math.Pow(color_G / 255.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 7.50) * (0.04 + (255.00 - color_G) * 0.00022))));
+                            color_B = (int)(255.00 * Math.Pow(color_B / 255.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 7.50) * (0.04 + (255.00 - color_B) * 0.00022))));
                         }
 
                         // Tone shaping for pixels with all channels below 183: the 141–182 band is
@@ -1735,39 +1735,39 @@ namespace Color_Dithering
                         {
                             if (color_R > 140 && color_G > 140 && color_B > 140)
                             {
-                                color_R = (int)((double)color_R * 0.93);
-                                color_G = (int)((double)color_G * 0.93);
-                                color_B = (int)((double)color_B * 0.93);
+                                color_R = (int)(color_R * 0.93);
+                                color_G = (int)(color_G * 0.93);
+                                color_B = (int)(color_B * 0.93);
                             }
                             else if (color_R > 105 && color_G > 105 && color_B > 105)
                             {
-                                color_R = (int)((double)color_R * 0.98);
-                                color_G = (int)((double)color_G * 0.98);
-                                color_B = (int)((double)color_B * 0.98);
+                                color_R = (int)(color_R * 0.98);
+                                color_G = (int)(color_G * 0.98);
+                                color_B = (int)(color_B * 0.98);
                             }
                             else if (color_R > 75 && color_G > 75 && color_B > 75)
                             {
-                                color_R = (int)((double)color_R * 1.02);
-                                color_G = (int)((double)color_G * 1.02);
-                                color_B = (int)((double)color_B * 1.02);
+                                color_R = (int)(color_R * 1.02);
+                                color_G = (int)(color_G * 1.02);
+                                color_B = (int)(color_B * 1.02);
                             }
                             else if (color_R > 59 && color_G > 59 && color_B > 59)
                             {
-                                color_R = (int)((double)color_R * 1.04);
-                                color_G = (int)((double)color_G * 1.04);
-                                color_B = (int)((double)color_B * 1.04);
+                                color_R = (int)(color_R * 1.04);
+                                color_G = (int)(color_G * 1.04);
+                                color_B = (int)(color_B * 1.04);
                             }
                             else if (color_R > 35 && color_G > 35 && color_B > 35)
                             {
-                                color_R = (int)((double)color_R * 1.07);
-                                color_G = (int)((double)color_G * 1.07);
-                                color_B = (int)((double)color_B * 1.07);
+                                color_R = (int)(color_R * 1.07);
+                                color_G = (int)(color_G * 1.07);
+                                color_B = (int)(color_B * 1.07);
                             }
                             else if (color_R <= 35 && color_G <= 35 && color_B <= 35)
                             {
-                                color_R = (int)((double)color_R * 1.02);
-                                color_G = (int)((double)color_G * 1.02);
-                                color_B = (int)((double)color_B * 1.02);
+                                color_R = (int)(color_R * 1.02);
+                                color_G = (int)(color_G * 1.02);
+                                color_B = (int)(color_B * 1.02);
                             }
                         }
 
@@ -1793,77 +1793,77 @@ namespace Color_Dithering
                         if (color_R > 246 || color_G > 246 || color_B > 246)
                         {
                             pat_val = Glbl.Pat_Dither_Matrix_16B(i % Glbl.Pat_Dither_Width, j % Glbl.Pat_Dither_Height);
-                            pat_val = (int)((double)pat_val + ((double)pat_val - (double)pat_val * 1.02 + fs_div * 4.6) / 2.2);
+                            pat_val = (int)(pat_val + (pat_val - pat_val * 1.02 + fs_div * 4.6) / 2.2);
                         }
                         else if (color_R > 233 || color_G > 233 || color_B > 233)
                         {
                             pat_val = Glbl.Pat_Dither_Matrix_16A(i % Glbl.Pat_Dither_Width, j % Glbl.Pat_Dither_Height);
-                            pat_val = (int)((double)pat_val + ((double)pat_val - (double)pat_val * 1.02 + fs_div * 4.4) / 2.00);
+                            pat_val = (int)(pat_val + (pat_val - pat_val * 1.02 + fs_div * 4.4) / 2.00);
                         }
                         else if (color_R > 224 || color_G > 224 || color_B > 224)
                         {
                             pat_val = Glbl.Pat_Dither_Matrix_16A(i % Glbl.Pat_Dither_Width, j % Glbl.Pat_Dither_Height);
-                            pat_val = (int)((double)pat_val + ((double)pat_val - (double)pat_val * 1.02 + fs_div * 4.20) / 2.00);
+                            pat_val = (int)(pat_val + (pat_val - pat_val * 1.02 + fs_div * 4.20) / 2.00);
                         }
                         else if (color_R > 212 || color_G > 212 || color_B > 212)
                         {
                             pat_val = Glbl.Pat_Dither_Matrix_16A(i % Glbl.Pat_Dither_Width, j % Glbl.Pat_Dither_Height);
-                            pat_val = (int)((double)pat_val + ((double)pat_val - (double)pat_val * 1.02 + fs_div * 4.4) / 2.00 - 0.6);
+                            pat_val = (int)(pat_val + (pat_val - pat_val * 1.02 + fs_div * 4.4) / 2.00 - 0.6);
                         }
                         else if (color_R > 197 || color_G > 197 || color_B > 197)
                         {
                             pat_val = Glbl.Pat_Dither_Matrix_16A(i % Glbl.Pat_Dither_Width, j % Glbl.Pat_Dither_Height);
-                            pat_val = (int)((double)pat_val + ((double)pat_val - (double)pat_val * 1.02 + fs_div * 3.3) / 2.00);
+                            pat_val = (int)(pat_val + (pat_val - pat_val * 1.02 + fs_div * 3.3) / 2.00);
                         }
                         else if (color_R > 182 || color_G > 182 || color_B > 182)
                         {
                             pat_val = Glbl.Pat_Dither_Matrix_16B(i % Glbl.Pat_Dither_Width, j % Glbl.Pat_Dither_Height);
-                            pat_val = (int)((double)pat_val + ((double)pat_val - (double)pat_val * 1.02 + fs_div * 4.00) / 2.00);
+                            pat_val = (int)(pat_val + (pat_val - pat_val * 1.02 + fs_div * 4.00) / 2.00);
                         }
                         else if (color_R > 164 || color_G > 164 || color_B > 164)
                         {
                             pat_val = Glbl.Pat_Dither_Matrix_16B(i % Glbl.Pat_Dither_Width, j % Glbl.Pat_Dither_Height);
-                            pat_val = (int)((double)pat_val + ((double)pat_val - (double)pat_val * 1.02 + fs_div * 4.00) / 2.30);
+                            pat_val = (int)(pat_val + (pat_val - pat_val * 1.02 + fs_div * 4.00) / 2.30);
                         }
                         else if (color_R > 144 || color_G > 144 || color_B > 144)
                         {
                             pat_val = Glbl.Pat_Dither_Matrix_16B(i % Glbl.Pat_Dither_Width, j % Glbl.Pat_Dither_Height);
-                            pat_val = (int)((double)pat_val + ((double)pat_val - (double)pat_val * 1.02 + fs_div * 4.00) / 3.00);
+                            pat_val = (int)(pat_val + (pat_val - pat_val * 1.02 + fs_div * 4.00) / 3.00);
                         }
                         else if (color_R > 122 || color_G > 122 || color_B > 122)
                         {
                             pat_val = Glbl.Pat_Dither_Matrix_16C(i % Glbl.Pat_Dither_Width, j % Glbl.Pat_Dither_Height);
-                            pat_val = (int)((double)pat_val + ((double)pat_val - (double)pat_val * 1.02 + fs_div * 4.40) / 4.00 - 1.00);
+                            pat_val = (int)(pat_val + (pat_val - pat_val * 1.02 + fs_div * 4.40) / 4.00 - 1.00);
                         }
                         else if (color_R > 110 || color_G > 110 || color_B > 110)
                         {
                             pat_val = Glbl.Pat_Dither_Matrix_16C(i % Glbl.Pat_Dither_Width, j % Glbl.Pat_Dither_Height);
-                            pat_val = (int)((double)pat_val + ((double)pat_val - (double)pat_val * 1.02 + fs_div * 3.90) / 4.00 - 3.00);
+                            pat_val = (int)(pat_val + (pat_val - pat_val * 1.02 + fs_div * 3.90) / 4.00 - 3.00);
                         }
                         else if (color_R > 77 || color_G > 77 || color_B > 77)
                         {
                             pat_val = Glbl.Pat_Dither_Matrix_16C(i % Glbl.Pat_Dither_Width, j % Glbl.Pat_Dither_Height);
-                            pat_val = (int)((double)pat_val + ((double)pat_val - (double)pat_val * 1.02 + fs_div * 4.30) / 4.00);
+                            pat_val = (int)(pat_val + (pat_val - pat_val * 1.02 + fs_div * 4.30) / 4.00);
                         }
                         else if (color_R > 66 || color_G > 66 || color_B > 66)
                         {
                             pat_val = Glbl.Pat_Dither_Matrix_16D(i % Glbl.Pat_Dither_Width, j % Glbl.Pat_Dither_Height);
-                            pat_val = (int)((double)pat_val + ((double)pat_val - (double)pat_val * 1.02 + fs_div * 5.50) / 7.20);
+                            pat_val = (int)(pat_val + (pat_val - pat_val * 1.02 + fs_div * 5.50) / 7.20);
                         }
                         else if (color_R > 35 || color_G > 35 || color_B > 35)
                         {
                             pat_val = Glbl.Pat_Dither_Matrix_16D(i % Glbl.Pat_Dither_Width, j % Glbl.Pat_Dither_Height);
-                            pat_val = (int)((double)pat_val + ((double)pat_val - (double)pat_val * 1.02 + fs_div * 2.90) / 3.70);
+                            pat_val = (int)(pat_val + (pat_val - pat_val * 1.02 + fs_div * 2.90) / 3.70);
                         }
                         else if (color_R > 15 || color_G > 15 || color_B > 15)
                         {
                             pat_val = Glbl.Pat_Dither_Matrix_16E(i % Glbl.Pat_Dither_Width, j % Glbl.Pat_Dither_Height);
-                            pat_val = (int)((double)pat_val + ((double)pat_val - (double)pat_val * 1.02 + fs_div * 1.60) / 5.00);
+                            pat_val = (int)(pat_val + (pat_val - pat_val * 1.02 + fs_div * 1.60) / 5.00);
                         }
                         else
                         {
                             pat_val = Glbl.Pat_Dither_Matrix_16E(i % Glbl.Pat_Dither_Width, j % Glbl.Pat_Dither_Height);
-                            pat_val = (int)((double)pat_val + ((double)pat_val - (double)pat_val * 1.02 + fs_div * 1.60) / 5.00);
+                            pat_val = (int)(pat_val + (pat_val - pat_val * 1.02 + fs_div * 1.60) / 5.00);
                         }
 
                         //処理 ---------
@@ -1913,7 +1913,7 @@ namespace Color_Dithering
                                 color_tmp_B = color_B;
                                 // Scales the small matrix value to channel range: a value of 13
                                 // times 11.7 gives 152.
-                                pat_val = (int)((double)pat_val * 11.7);
+                                pat_val = (int)(pat_val * 11.7);
                                 if (color_R >= pat_val)
                                 {
                                     color_R = 246;
@@ -1990,7 +1990,7 @@ namespace Color_Dithering
                                 color_tmp_R = color_R;
                                 color_tmp_G = color_G;
                                 color_tmp_B = color_B;
-                                pat_val = (int)((double)pat_val * 10.8);
+                                pat_val = (int)(pat_val * 10.8);
                                 // Cells with a saved value of 6 or less never light white in this
                                 // band.
                                 if (color_R >= pat_val && pat_val_org > 6)
@@ -2031,7 +2031,7 @@ namespace Color_Dithering
                                     color_G = color_tmp_G;
                                     color_B = color_tmp_B;
                                     pat_val = pat_val_org;
-                                    pat_val = (int)((double)pat_val * 6.0);
+                                    pat_val = (int)(pat_val * 6.0);
 
                                     if (color_R >= pat_val)
                                     {
@@ -2065,8 +2065,8 @@ namespace Color_Dithering
                                 color_tmp_R = color_R;
                                 color_tmp_G = color_G;
                                 color_tmp_B = color_B;
-                                pat_val = (int)((double)pat_val * 11.4);
-                                if ((double)color_R * 1.00 >= pat_val && pat_val_org > 6)
+                                pat_val = (int)(pat_val * 11.4);
+                                if (color_R * 1.00 >= pat_val && pat_val_org > 6)
                                 {
                                     color_R = 246;
                                 }
@@ -2074,7 +2074,7 @@ namespace Color_Dithering
                                 {
                                     color_R = 0;
                                 }
-                                if ((double)color_G * 1.00 >= pat_val && pat_val_org > 6)
+                                if (color_G * 1.00 >= pat_val && pat_val_org > 6)
                                 {
                                     color_G = 245;
                                 }
@@ -2082,7 +2082,7 @@ namespace Color_Dithering
                                 {
                                     color_G = 0;
                                 }
-                                if ((double)color_B * 1.00 >= pat_val && pat_val_org > 6)
+                                if (color_B * 1.00 >= pat_val && pat_val_org > 6)
                                 {
                                     color_B = 247;
                                 }
@@ -2105,7 +2105,7 @@ namespace Color_Dithering
                                     color_G = color_tmp_G;
                                     color_B = color_tmp_B;
                                     pat_val = pat_val_org;
-                                    pat_val = (int)((double)pat_val * 5.20);
+                                    pat_val = (int)(pat_val * 5.20);
                                     if (color_R >= pat_val)
                                     {
                                         color_R = 113;
@@ -2139,8 +2139,8 @@ namespace Color_Dithering
                                 color_tmp_R = color_R;
                                 color_tmp_G = color_G;
                                 color_tmp_B = color_B;
-                                pat_val = (int)((double)pat_val * 11.2);
-                                if ((double)color_R >= pat_val && pat_val_org > 5)
+                                pat_val = (int)(pat_val * 11.2);
+                                if (color_R >= pat_val && pat_val_org > 5)
                                 {
                                     color_R = 246;
                                 }
@@ -2148,7 +2148,7 @@ namespace Color_Dithering
                                 {
                                     color_R = 0;
                                 }
-                                if ((double)color_G >= pat_val && pat_val_org > 5)
+                                if (color_G >= pat_val && pat_val_org > 5)
                                 {
                                     color_G = 245;
                                 }
@@ -2156,7 +2156,7 @@ namespace Color_Dithering
                                 {
                                     color_G = 0;
                                 }
-                                if ((double)color_B >= pat_val && pat_val_org > 5)
+                                if (color_B >= pat_val && pat_val_org > 5)
                                 {
                                     color_B = 247;
                                 }
@@ -2187,7 +2187,7 @@ namespace Color_Dithering
                                     color_G = color_tmp_G;
                                     color_B = color_tmp_B;
                                     pat_val = pat_val_org;
-                                    pat_val = (int)((double)pat_val_org * 5.50);
+                                    pat_val = (int)(pat_val_org * 5.50);
                                     if (color_R >= pat_val)
                                     {
                                         color_R = 113;
@@ -2230,7 +2230,7 @@ namespace Color_Dithering
                                 color_tmp_R = color_R;
                                 color_tmp_G = color_G;
                                 color_tmp_B = color_B;
-                                pat_val = (int)((double)pat_val * 10.3);
+                                pat_val = (int)(pat_val * 10.3);
                                 if (color_R >= pat_val && pat_val_org > 4)
                                 {
                                     color_R = 246;
@@ -2273,7 +2273,7 @@ namespace Color_Dithering
                                     color_G = color_tmp_G;
                                     color_B = color_tmp_B;
                                     pat_val = pat_val_org;
-                                    pat_val = (int)((double)pat_val_org * 5.2);
+                                    pat_val = (int)(pat_val_org * 5.2);
                                     if (color_R >= pat_val)
                                     {
                                         color_R = 113;
@@ -2308,7 +2308,7 @@ namespace Color_Dithering
                                 color_tmp_G = color_G;
                                 color_tmp_B = color_B;
                                 // At levels 4..33 only dark gray is possible.
-                                pat_val = (int)((double)pat_val * 6.00);
+                                pat_val = (int)(pat_val * 6.00);
                                 if (color_R >= pat_val)
                                 {
                                     color_R = 113;
@@ -2340,7 +2340,7 @@ namespace Color_Dithering
                                     color_G = color_tmp_G;
                                     color_B = color_tmp_B;
                                     pat_val = pat_val_org;
-                                    pat_val = (int)((double)pat_val_org * 5.0);
+                                    pat_val = (int)(pat_val_org * 5.0);
                                     // Both outcomes are 0 on every channel, so a pixel that failed
                                     // the dark-gray pass stays black.
                                     if (color_R >= pat_val)
@@ -2547,7 +2547,7 @@ namespace Color_Dithering
                     }
                 }));
                 // Same 1..101 mapping as Painting1.
-                percent = (int)((double)j / (double)(Glbl.Image_Y_Height - 1) * 100.00 + 1.00);
+                percent = (int)((double)j / (Glbl.Image_Y_Height - 1) * 100.00 + 1.00);
 
                 if (percent != percent_old)
                 {
@@ -2785,30 +2785,30 @@ namespace Color_Dithering
                                     {
                                         // The interlace and non-interlace curves are identical in
                                         // this path.
-                                        R_val = (int)(245.00 * Math.Pow((double)R_val / 244.00, 0.71 + (((double)Glbl.Gamma_Pluse_or_Minus + 1.00) * 0.41) + 0.29));
-                                        G_val = (int)(245.00 * Math.Pow((double)G_val / 244.00, 0.71 + (((double)Glbl.Gamma_Pluse_or_Minus + 1.00) * 0.41) + 0.29));
-                                        B_val = (int)(245.00 * Math.Pow((double)B_val / 244.00, 0.71 + (((double)Glbl.Gamma_Pluse_or_Minus + 1.00) * 0.41) + 0.29));
+                                        R_val = (int)(245.00 * Math.Pow(R_val / 244.00, 0.71 + ((Glbl.Gamma_Pluse_or_Minus + 1.00) * 0.41) + 0.29));
+                                        G_val = (int)(245.00 * Math.Pow(G_val / 244.00, 0.71 + ((Glbl.Gamma_Pluse_or_Minus + 1.00) * 0.41) + 0.29));
+                                        B_val = (int)(245.00 * Math.Pow(B_val / 244.00, 0.71 + ((Glbl.Gamma_Pluse_or_Minus + 1.00) * 0.41) + 0.29));
                                     }
                                     else
                                     {
-                                        R_val = (int)(245.00 * Math.Pow((double)R_val / 244.00, 0.71 + (((double)Glbl.Gamma_Pluse_or_Minus + 1.00) * 0.41) + 0.29));
-                                        G_val = (int)(245.00 * Math.Pow((double)G_val / 244.00, 0.71 + (((double)Glbl.Gamma_Pluse_or_Minus + 1.00) * 0.41) + 0.29));
-                                        B_val = (int)(245.00 * Math.Pow((double)B_val / 244.00, 0.71 + (((double)Glbl.Gamma_Pluse_or_Minus + 1.00) * 0.41) + 0.29));
+                                        R_val = (int)(245.00 * Math.Pow(R_val / 244.00, 0.71 + ((Glbl.Gamma_Pluse_or_Minus + 1.00) * 0.41) + 0.29));
+                                        G_val = (int)(245.00 * Math.Pow(G_val / 244.00, 0.71 + ((Glbl.Gamma_Pluse_or_Minus + 1.00) * 0.41) + 0.29));
+                                        B_val = (int)(245.00 * Math.Pow(B_val / 244.00, 0.71 + ((Glbl.Gamma_Pluse_or_Minus + 1.00) * 0.41) + 0.29));
                                     }
                                 }
                                 else
                                 {
                                     if (Glbl.PC88_Interlaces_Mode_Flag)
                                     {
-                                        R_val = (int)(243.00 * Math.Pow((double)R_val / 253.00, 0.68 + (((double)Glbl.Gamma_Pluse_or_Minus + 2.30) * 0.43) + 0.17));
-                                        G_val = (int)(243.00 * Math.Pow((double)G_val / 253.00, 0.68 + (((double)Glbl.Gamma_Pluse_or_Minus + 2.30) * 0.43) + 0.17));
-                                        B_val = (int)(243.00 * Math.Pow((double)B_val / 253.00, 0.68 + (((double)Glbl.Gamma_Pluse_or_Minus + 2.30) * 0.43) + 0.17));
+                                        R_val = (int)(243.00 * Math.Pow(R_val / 253.00, 0.68 + ((Glbl.Gamma_Pluse_or_Minus + 2.30) * 0.43) + 0.17));
+                                        G_val = (int)(243.00 * Math.Pow(G_val / 253.00, 0.68 + ((Glbl.Gamma_Pluse_or_Minus + 2.30) * 0.43) + 0.17));
+                                        B_val = (int)(243.00 * Math.Pow(B_val / 253.00, 0.68 + ((Glbl.Gamma_Pluse_or_Minus + 2.30) * 0.43) + 0.17));
                                     }
                                     else
                                     {
-                                        R_val = (int)(242.00 * Math.Pow((double)R_val / 252.00, 0.68 + (((double)Glbl.Gamma_Pluse_or_Minus + 2.30) * 0.43) + 0.17));
-                                        G_val = (int)(242.00 * Math.Pow((double)G_val / 252.00, 0.68 + (((double)Glbl.Gamma_Pluse_or_Minus + 2.30) * 0.43) + 0.17));
-                                        B_val = (int)(242.00 * Math.Pow((double)B_val / 252.00, 0.68 + (((double)Glbl.Gamma_Pluse_or_Minus + 2.30) * 0.43) + 0.17));
+                                        R_val = (int)(242.00 * Math.Pow(R_val / 252.00, 0.68 + ((Glbl.Gamma_Pluse_or_Minus + 2.30) * 0.43) + 0.17));
+                                        G_val = (int)(242.00 * Math.Pow(G_val / 252.00, 0.68 + ((Glbl.Gamma_Pluse_or_Minus + 2.30) * 0.43) + 0.17));
+                                        B_val = (int)(242.00 * Math.Pow(B_val / 252.00, 0.68 + ((Glbl.Gamma_Pluse_or_Minus + 2.30) * 0.43) + 0.17));
                                     }
                                 }
                             }
@@ -2816,22 +2816,22 @@ namespace Color_Dithering
                             {
                                 if (Fm1.radioButton6.Checked || (Fm1.radioButton9.Checked && Glbl.Dither_8Color_Hybrid_mode_Threshold >= depth_org))
                                 {
-                                    R_val = (int)(255.00 * Math.Pow((double)R_val / 255.00, 1.00 + (((double)Glbl.Gamma_Pluse_or_Minus + 0.39 + 1.02) * 0.62)));
-                                    G_val = (int)(255.00 * Math.Pow((double)G_val / 255.00, 1.00 + (((double)Glbl.Gamma_Pluse_or_Minus + 0.39 + 1.02) * 0.62)));
-                                    B_val = (int)(255.00 * Math.Pow((double)B_val / 255.00, 1.00 + (((double)Glbl.Gamma_Pluse_or_Minus + 0.39 + 1.02) * 0.62)));
+                                    R_val = (int)(255.00 * Math.Pow(R_val / 255.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 0.39 + 1.02) * 0.62)));
+                                    G_val = (int)(255.00 * Math.Pow(G_val / 255.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 0.39 + 1.02) * 0.62)));
+                                    B_val = (int)(255.00 * Math.Pow(B_val / 255.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 0.39 + 1.02) * 0.62)));
                                 }
                                 else
                                 {
-                                    R_val = (int)(255.00 * Math.Pow((double)R_val / 255.00, 1.00 + (((double)Glbl.Gamma_Pluse_or_Minus + 0.39 + 1.02) * 0.62)));
-                                    G_val = (int)(255.00 * Math.Pow((double)G_val / 255.00, 1.00 + (((double)Glbl.Gamma_Pluse_or_Minus + 0.39 + 1.02) * 0.62)));
-                                    B_val = (int)(255.00 * Math.Pow((double)B_val / 255.00, 1.00 + (((double)Glbl.Gamma_Pluse_or_Minus + 0.39 + 1.02) * 0.62)));
+                                    R_val = (int)(255.00 * Math.Pow(R_val / 255.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 0.39 + 1.02) * 0.62)));
+                                    G_val = (int)(255.00 * Math.Pow(G_val / 255.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 0.39 + 1.02) * 0.62)));
+                                    B_val = (int)(255.00 * Math.Pow(B_val / 255.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 0.39 + 1.02) * 0.62)));
                                 }
                             }
                             break;
                         case 1:
-                            R_val = (int)(255.00 * Math.Pow((double)R_val / 255.00, 1.00 + (((double)Glbl.Gamma_Pluse_or_Minus + 0.30) * 0.20)));
-                            G_val = (int)(255.00 * Math.Pow((double)G_val / 255.00, 1.00 + (((double)Glbl.Gamma_Pluse_or_Minus + 0.30) * 0.20)));
-                            B_val = (int)(255.00 * Math.Pow((double)B_val / 255.00, 1.00 + (((double)Glbl.Gamma_Pluse_or_Minus + 0.30) * 0.20)));
+                            R_val = (int)(255.00 * Math.Pow(R_val / 255.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 0.30) * 0.20)));
+                            G_val = (int)(255.00 * Math.Pow(G_val / 255.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 0.30) * 0.20)));
+                            B_val = (int)(255.00 * Math.Pow(B_val / 255.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 0.30) * 0.20)));
                             break; //16
                         case 2:
                             if (Fm1.checkBox5.Checked)
@@ -2839,46 +2839,46 @@ namespace Color_Dithering
                                 // The exponent falls as a channel brightens past 195: 0.14 + (195
                                 // − c) × 0.00091. At c = 245 it is 0.0945, and at c = 95 it is
                                 // 0.231.
-                                R_val = (int)((double)235.00 * Math.Pow((double)R_val / (double)245.00, 1.00 + (((double)Glbl.Gamma_Pluse_or_Minus + 2d) * (0.14 + ((double)(195 - R_val) * 0.00091)))));
-                                G_val = (int)(235.00 * Math.Pow((double)G_val / (double)245.00, 1.00 + (((double)Glbl.Gamma_Pluse_or_Minus + 2d) * (0.14 + ((double)(195 - G_val) * 0.00091)))));
-                                B_val = (int)(235.00 * Math.Pow((double)B_val / (double)245.00, 1.00 + (((double)Glbl.Gamma_Pluse_or_Minus + 2d) * (0.14 + ((double)(195 - B_val) * 0.00091)))));
+                                R_val = (int)(235.00 * Math.Pow(R_val / 245.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 2d) * (0.14 + ((195 - R_val) * 0.00091)))));
+                                G_val = (int)(235.00 * Math.Pow(G_val / 245.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 2d) * (0.14 + ((195 - G_val) * 0.00091)))));
+                                B_val = (int)(235.00 * Math.Pow(B_val / 245.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 2d) * (0.14 + ((195 - B_val) * 0.00091)))));
                             }
                             else
                             {
-                                R_val = (int)(235.00 * Math.Pow((double)R_val / (double)245.00, 1.00 + (((double)Glbl.Gamma_Pluse_or_Minus + 2.10) * (0.14 + ((double)(195 - R_val) * 0.00091)))));
-                                G_val = (int)(235.00 * Math.Pow((double)G_val / (double)245.00, 1.00 + (((double)Glbl.Gamma_Pluse_or_Minus + 2.10) * (0.14 + ((double)(195 - G_val) * 0.00091)))));
-                                B_val = (int)(235.00 * Math.Pow((double)B_val / (double)245.00, 1.00 + (((double)Glbl.Gamma_Pluse_or_Minus + 2.10) * (0.14 + ((double)(195 - B_val) * 0.00091)))));
+                                R_val = (int)(235.00 * Math.Pow(R_val / 245.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 2.10) * (0.14 + ((195 - R_val) * 0.00091)))));
+                                G_val = (int)(235.00 * Math.Pow(G_val / 245.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 2.10) * (0.14 + ((195 - G_val) * 0.00091)))));
+                                B_val = (int)(235.00 * Math.Pow(B_val / 245.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus + 2.10) * (0.14 + ((195 - B_val) * 0.00091)))));
                             }
                             break;//27
                         case 3:
-                            R_val = (int)(255.00 * Math.Pow((double)R_val / 255.00, 1.00 + (((double)Glbl.Gamma_Pluse_or_Minus - 0.7) * 0.14)));
-                            G_val = (int)(255.00 * Math.Pow((double)G_val / 255.00, 1.00 + (((double)Glbl.Gamma_Pluse_or_Minus - 0.7) * 0.14)));
-                            B_val = (int)(255.00 * Math.Pow((double)B_val / 255.00, 1.00 + (((double)Glbl.Gamma_Pluse_or_Minus - 0.7) * 0.14)));
+                            R_val = (int)(255.00 * Math.Pow(R_val / 255.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus - 0.7) * 0.14)));
+                            G_val = (int)(255.00 * Math.Pow(G_val / 255.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus - 0.7) * 0.14)));
+                            B_val = (int)(255.00 * Math.Pow(B_val / 255.00, 1.00 + ((Glbl.Gamma_Pluse_or_Minus - 0.7) * 0.14)));
                             break; //64
                         case 4:
-                            R_val = (int)(255.00 * Math.Pow((double)R_val / 255.00, 1.00 + ((double)Glbl.Gamma_Pluse_or_Minus * 0.20)));
-                            G_val = (int)(255.00 * Math.Pow((double)G_val / 255.00, 1.00 + ((double)Glbl.Gamma_Pluse_or_Minus * 0.20)));
-                            B_val = (int)(255.00 * Math.Pow((double)B_val / 255.00, 1.00 + ((double)Glbl.Gamma_Pluse_or_Minus * 0.20)));
+                            R_val = (int)(255.00 * Math.Pow(R_val / 255.00, 1.00 + (Glbl.Gamma_Pluse_or_Minus * 0.20)));
+                            G_val = (int)(255.00 * Math.Pow(G_val / 255.00, 1.00 + (Glbl.Gamma_Pluse_or_Minus * 0.20)));
+                            B_val = (int)(255.00 * Math.Pow(B_val / 255.00, 1.00 + (Glbl.Gamma_Pluse_or_Minus * 0.20)));
                             break; //125
                         case 5:
-                            R_val = (int)(255.00 * Math.Pow((double)R_val / 255.00, 1.00 + ((double)Glbl.Gamma_Pluse_or_Minus * 0.20)));
-                            G_val = (int)(255.00 * Math.Pow((double)G_val / 255.00, 1.00 + ((double)Glbl.Gamma_Pluse_or_Minus * 0.20)));
-                            B_val = (int)(255.00 * Math.Pow((double)B_val / 255.00, 1.00 + ((double)Glbl.Gamma_Pluse_or_Minus * 0.20)));
+                            R_val = (int)(255.00 * Math.Pow(R_val / 255.00, 1.00 + (Glbl.Gamma_Pluse_or_Minus * 0.20)));
+                            G_val = (int)(255.00 * Math.Pow(G_val / 255.00, 1.00 + (Glbl.Gamma_Pluse_or_Minus * 0.20)));
+                            B_val = (int)(255.00 * Math.Pow(B_val / 255.00, 1.00 + (Glbl.Gamma_Pluse_or_Minus * 0.20)));
                             break;
                         case 6:
-                            R_val = (int)(255.00 * Math.Pow((double)R_val / 255.00, 1.00 + ((double)Glbl.Gamma_Pluse_or_Minus * 0.20)));
-                            G_val = (int)(255.00 * Math.Pow((double)G_val / 255.00, 1.00 + ((double)Glbl.Gamma_Pluse_or_Minus * 0.20)));
-                            B_val = (int)(255.00 * Math.Pow((double)B_val / 255.00, 1.00 + ((double)Glbl.Gamma_Pluse_or_Minus * 0.20)));
+                            R_val = (int)(255.00 * Math.Pow(R_val / 255.00, 1.00 + (Glbl.Gamma_Pluse_or_Minus * 0.20)));
+                            G_val = (int)(255.00 * Math.Pow(G_val / 255.00, 1.00 + (Glbl.Gamma_Pluse_or_Minus * 0.20)));
+                            B_val = (int)(255.00 * Math.Pow(B_val / 255.00, 1.00 + (Glbl.Gamma_Pluse_or_Minus * 0.20)));
                             break;
                         case 7:
-                            R_val = (int)(255.00 * Math.Pow((double)R_val / 255.00, 1.00 + ((double)Glbl.Gamma_Pluse_or_Minus * 0.20)));
-                            G_val = (int)(255.00 * Math.Pow((double)G_val / 255.00, 1.00 + ((double)Glbl.Gamma_Pluse_or_Minus * 0.20)));
-                            B_val = (int)(255.00 * Math.Pow((double)B_val / 255.00, 1.00 + ((double)Glbl.Gamma_Pluse_or_Minus * 0.20)));
+                            R_val = (int)(255.00 * Math.Pow(R_val / 255.00, 1.00 + (Glbl.Gamma_Pluse_or_Minus * 0.20)));
+                            G_val = (int)(255.00 * Math.Pow(G_val / 255.00, 1.00 + (Glbl.Gamma_Pluse_or_Minus * 0.20)));
+                            B_val = (int)(255.00 * Math.Pow(B_val / 255.00, 1.00 + (Glbl.Gamma_Pluse_or_Minus * 0.20)));
                             break;
                         default:
-                            R_val = (int)(255.00 * Math.Pow((double)R_val / 255.00, 1.00 + ((double)Glbl.Gamma_Pluse_or_Minus * 0.20)));
-                            G_val = (int)(255.00 * Math.Pow((double)G_val / 255.00, 1.00 + ((double)Glbl.Gamma_Pluse_or_Minus * 0.20)));
-                            B_val = (int)(255.00 * Math.Pow((double)B_val / 255.00, 1.00 + ((double)Glbl.Gamma_Pluse_or_Minus * 0.20)));
+                            R_val = (int)(255.00 * Math.Pow(R_val / 255.00, 1.00 + (Glbl.Gamma_Pluse_or_Minus * 0.20)));
+                            G_val = (int)(255.00 * Math.Pow(G_val / 255.00, 1.00 + (Glbl.Gamma_Pluse_or_Minus * 0.20)));
+                            B_val = (int)(255.00 * Math.Pow(B_val / 255.00, 1.00 + (Glbl.Gamma_Pluse_or_Minus * 0.20)));
                             break;
                     }
                     // Stores the gamma-adjusted values before the per-mode tweaks. They pick
@@ -2893,7 +2893,7 @@ namespace Color_Dithering
                         depth_tp1 = max_color_value(Rtp1, Gtp1, Btp1);
                         depth_tp2 = max_color_value(Rtp2, Gtp2, Btp2);
                     }
-                    blackdark = (int)((double)(R_val + G_val + B_val) / 3.00);
+                    blackdark = (int)((R_val + G_val + B_val) / 3.00);
 
                     // y only takes 0..7 from the combo mapping above, so the 999, 777, 444 and 555
                     // blocks do not run.
@@ -2901,89 +2901,89 @@ namespace Color_Dithering
                     {
                         if (R_val > G_val + 4 && R_val > B_val + 4)
                         {
-                            R_val = (int)((double)R_val * 1.01);
-                            G_val = (int)((double)G_val * 1.02);
-                            B_val = (int)((double)B_val * 1.01);
+                            R_val = (int)(R_val * 1.01);
+                            G_val = (int)(G_val * 1.02);
+                            B_val = (int)(B_val * 1.01);
                         }
                         else if (G_val > R_val + 4 && G_val > B_val + 4)
                         {
-                            R_val = (int)((double)R_val * 1.01);
-                            G_val = (int)((double)G_val * 1.04);
-                            B_val = (int)((double)B_val * 1.03);
+                            R_val = (int)(R_val * 1.01);
+                            G_val = (int)(G_val * 1.04);
+                            B_val = (int)(B_val * 1.03);
                         }
                         else if (B_val > R_val + 4 && B_val > G_val + 4)
                         {
-                            R_val = (int)((double)R_val * 0.99);
-                            G_val = (int)((double)G_val * 1.04);
-                            B_val = (int)((double)B_val * 1.03);
+                            R_val = (int)(R_val * 0.99);
+                            G_val = (int)(G_val * 1.04);
+                            B_val = (int)(B_val * 1.03);
                         }
                         else if (R_val > G_val + 4 && B_val < G_val + 4 && Math.Abs(R_val - B_val) <= 4)
                         {
-                            R_val = (int)((double)R_val * 1.01);
+                            R_val = (int)(R_val * 1.01);
                         }
                         else if (R_val < B_val + 4 && G_val > B_val + 4 && Math.Abs(R_val - G_val) <= 4)
                         {
-                            G_val = (int)((double)G_val * 1.01);
+                            G_val = (int)(G_val * 1.01);
                         }
                         else if (G_val > R_val + 4 && B_val < R_val + 4 && Math.Abs(G_val - B_val) <= 4)
                         {
-                            B_val = (int)((double)B_val * 1.01);
+                            B_val = (int)(B_val * 1.01);
                         }
                         else if (Math.Abs(R_val - G_val) <= 2 && Math.Abs(R_val - B_val) <= 2 && Math.Abs(G_val - B_val) <= 2 &&
                             Math.Abs(140 - B_val) <= 110 && y <= 3)
                         {
-                            R_val = (int)((double)R_val * 1.00 - 2.00);
+                            R_val = (int)(R_val * 1.00 - 2.00);
                         }
                         else
                         {
-                            R_val = (int)((double)R_val * 1.03);
-                            G_val = (int)((double)G_val * 1.03);
-                            B_val = (int)((double)B_val * 1.03);
+                            R_val = (int)(R_val * 1.03);
+                            G_val = (int)(G_val * 1.03);
+                            B_val = (int)(B_val * 1.03);
                         }
                     }
                     else if (y == 777)
                     {
                         if (R_val > G_val + 7 && R_val > B_val + 7)
                         {
-                            R_val = (int)((double)R_val * 1.11);
-                            G_val = (int)((double)G_val * 1.03);
-                            B_val = (int)((double)B_val * 1.03);
+                            R_val = (int)(R_val * 1.11);
+                            G_val = (int)(G_val * 1.03);
+                            B_val = (int)(B_val * 1.03);
                         }
                         else if (G_val > R_val + 7 && G_val > B_val + 7)
                         {
-                            R_val = (int)((double)R_val * 1.03);
-                            G_val = (int)((double)G_val * 1.11);
-                            B_val = (int)((double)B_val * 1.03);
+                            R_val = (int)(R_val * 1.03);
+                            G_val = (int)(G_val * 1.11);
+                            B_val = (int)(B_val * 1.03);
                         }
                         else if (B_val > R_val + 7 && B_val > G_val + 7)
                         {
-                            R_val = (int)((double)R_val * 1.03);
-                            G_val = (int)((double)G_val * 1.03);
-                            B_val = (int)((double)B_val * 1.11);
+                            R_val = (int)(R_val * 1.03);
+                            G_val = (int)(G_val * 1.03);
+                            B_val = (int)(B_val * 1.11);
                         }
                         else if (R_val > G_val + 7 && B_val < G_val + 7 && Math.Abs(R_val - B_val) <= 4)
                         {
-                            R_val = (int)((double)R_val * 1.11);
-                            G_val = (int)((double)G_val * 1.03);
-                            B_val = (int)((double)B_val * 1.11);
+                            R_val = (int)(R_val * 1.11);
+                            G_val = (int)(G_val * 1.03);
+                            B_val = (int)(B_val * 1.11);
                         }
                         else if (R_val < B_val + 7 && G_val > B_val + 7 && Math.Abs(R_val - G_val) <= 4)
                         {
-                            R_val = (int)((double)R_val * 1.11);
-                            G_val = (int)((double)G_val * 1.11);
-                            B_val = (int)((double)B_val * 1.03);
+                            R_val = (int)(R_val * 1.11);
+                            G_val = (int)(G_val * 1.11);
+                            B_val = (int)(B_val * 1.03);
                         }
                         else if (G_val > R_val + 7 && B_val < R_val + 7 && Math.Abs(G_val - B_val) <= 4)
                         {
-                            R_val = (int)((double)R_val * 1.03);
-                            G_val = (int)((double)G_val * 1.11);
-                            B_val = (int)((double)B_val * 1.11);
+                            R_val = (int)(R_val * 1.03);
+                            G_val = (int)(G_val * 1.11);
+                            B_val = (int)(B_val * 1.11);
                         }
                         else if (Math.Abs(R_val - G_val) <= 4 && Math.Abs(R_val - B_val) <= 14 && Math.Abs(G_val - B_val) <= 14)
                         {
-                            R_val = (int)((double)R_val * 1.33);
-                            G_val = (int)((double)G_val * 1.33);
-                            B_val = (int)((double)B_val * 1.33);
+                            R_val = (int)(R_val * 1.33);
+                            G_val = (int)(G_val * 1.33);
+                            B_val = (int)(B_val * 1.33);
                         }
                     }
 
@@ -3045,15 +3045,15 @@ namespace Color_Dithering
 
                     if (y == 777)//4000みたいなやつ
                     {
-                        R_val = (int)((double)R_val * 1.23);
-                        G_val = (int)((double)G_val * 1.23);
-                        B_val = (int)((double)B_val * 1.23);
+                        R_val = (int)(R_val * 1.23);
+                        G_val = (int)(G_val * 1.23);
+                        B_val = (int)(B_val * 1.23);
 
                         if (v < 5)
                         {
-                            R_val = (int)((double)R_val * 1.07) + 22;
-                            G_val = (int)((double)G_val * 1.07) + 22;
-                            B_val = (int)((double)B_val * 1.07) + 22;
+                            R_val = (int)(R_val * 1.07) + 22;
+                            G_val = (int)(G_val * 1.07) + 22;
+                            B_val = (int)(B_val * 1.07) + 22;
                         }
 
                         if (R_val > 252)
@@ -3102,7 +3102,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_512A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 3.8) / 4.00 + 3.90);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 3.8) / 4.00 + 3.90);
                         }
                         else if (Rdp > 150 || Gdp > 150 || Bdp > 150)
                         {
@@ -3114,7 +3114,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_512A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 5.6) / 8.00 + 3.60);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 5.6) / 8.00 + 3.60);
                         }
                         else if (Rdp > 95 || Gdp > 95 || Bdp > 95)
                         {
@@ -3126,7 +3126,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_512A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 4.40) / 8.00 + 4.00);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 4.40) / 8.00 + 4.00);
                         }
                         else if (Rdp > 45 || Gdp > 45 || Bdp > 45)
                         {
@@ -3138,7 +3138,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_512A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.48 + (fs_div) * 2.90) / 12.00 + 4.00);
+                            v = (int)(v + (v - v * 1.48 + (fs_div) * 2.90) / 12.00 + 4.00);
                         }
                         else
                         {
@@ -3150,7 +3150,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_512A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 1.50) / 5.00 + 2.80);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 1.50) / 5.00 + 2.80);
                         }
                     }
                     else if (y == 5)//4 Dither Matrix 10
@@ -3165,7 +3165,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_512A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 3.8) / 4.00 + 4.90);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 3.8) / 4.00 + 4.90);
                         }
                         else if (Rdp > 150 || Gdp > 150 || Bdp > 150)
                         {
@@ -3177,7 +3177,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_512A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 5.6) / 8.00 + 3.60);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 5.6) / 8.00 + 3.60);
                         }
                         else if (Rdp > 95 || Gdp > 95 || Bdp > 95)
                         {
@@ -3189,7 +3189,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_512A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 4.40) / 8.00 + 4.00);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 4.40) / 8.00 + 4.00);
                         }
                         else if (Rdp > 45 || Gdp > 45 || Bdp > 45)
                         {
@@ -3201,7 +3201,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_512A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.48 + (fs_div) * 2.90) / 12.00 + 4.00);
+                            v = (int)(v + (v - v * 1.48 + (fs_div) * 2.90) / 12.00 + 4.00);
                         }
                         else
                         {
@@ -3213,7 +3213,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_512A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 1.50) / 5.00 + 2.80);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 1.50) / 5.00 + 2.80);
                         }
                     }
                     else if (y == 3 || y == 4) //64
@@ -3228,7 +3228,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_64A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div + 1.40) * 2.3) / 1.00 + 4.80);
+                            v = (int)(v + (v - v * 1.02 + (fs_div + 1.40) * 2.3) / 1.00 + 4.80);
                         }
                         else if (Rdp > 198 || Gdp > 198 || Bdp > 198)
                         {
@@ -3240,7 +3240,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_64A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div + 0.60) * 3.4) / 1.00 + 9.00);
+                            v = (int)(v + (v - v * 1.02 + (fs_div + 0.60) * 3.4) / 1.00 + 9.00);
                         }
                         else if (Rdp > 185 || Gdp > 185 || Bdp > 185)
                         {
@@ -3252,7 +3252,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_64A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div + 0.70) * 3.2) / 1.00 + 8.10);
+                            v = (int)(v + (v - v * 1.02 + (fs_div + 0.70) * 3.2) / 1.00 + 8.10);
                         }
 
                         else if (Rdp > 170 || Gdp > 170 || Bdp > 170)
@@ -3265,7 +3265,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_64B(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 2.20) / 1.00 + 7.50);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 2.20) / 1.00 + 7.50);
                         }
                         else if (Rdp > 150 || Gdp > 150 || Bdp > 150)
                         {
@@ -3277,7 +3277,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_64B(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 1.80) / 1.00 + 6.70);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 1.80) / 1.00 + 6.70);
                         }
                         else if (Rdp > 125 || Gdp > 125 || Bdp > 125)
                         {
@@ -3289,7 +3289,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_64B(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 2.30) / 1.00 + 7.60);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 2.30) / 1.00 + 7.60);
                         }
 
                         else if (Rdp > 106 || Gdp > 106 || Bdp > 106)
@@ -3302,7 +3302,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_64C(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 3.60) / 3.00 + 5.70);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 3.60) / 3.00 + 5.70);
                         }
                         else if (Rdp > 95 || Gdp > 95 || Bdp > 95)
                         {
@@ -3314,7 +3314,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_64C(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.00 + (fs_div) * 4.20) / 2.00 + 8.50);
+                            v = (int)(v + (v - v * 1.00 + (fs_div) * 4.20) / 2.00 + 8.50);
                         }
                         else if (Rdp > 89 || Gdp > 89 || Bdp > 89)
                         {
@@ -3326,7 +3326,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_64C(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.00 + (fs_div) * 4.70) / 2.00 + 11.00);
+                            v = (int)(v + (v - v * 1.00 + (fs_div) * 4.70) / 2.00 + 11.00);
                         }
                         else if (Rdp > 70 || Gdp > 70 || Bdp > 70)
                         {
@@ -3338,19 +3338,19 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_64D(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.00 + (fs_div) * 0.50) / 2.00 + 6.50);
+                            v = (int)(v + (v - v * 1.00 + (fs_div) * 0.50) / 2.00 + 6.50);
                         }
                         else if (Rdp > 60 || Gdp > 60 || Bdp > 60)
                         {
                             if (Fm1.checkBox5.Checked)
                             {
                                 v = Glbl.Pat_Dither_Matrix_PC88_NonIN_tp1_8B(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                                v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 0.95) / 2.00 + 3.20);
+                                v = (int)(v + (v - v * 1.02 + (fs_div) * 0.95) / 2.00 + 3.20);
                             }
                             else
                             {
                                 v = Glbl.Pat_Dither_Matrix_64D(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                                v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 0.90) / 2.00 + 7.00);
+                                v = (int)(v + (v - v * 1.02 + (fs_div) * 0.90) / 2.00 + 7.00);
                             }
                         }
                         else if (Rdp > 52 || Gdp > 52 || Bdp > 52)
@@ -3363,7 +3363,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_64E(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 4.20) / 2.00 + 7.10);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 4.20) / 2.00 + 7.10);
                         }
                         else if (Rdp > 43 || Gdp > 43 || Bdp > 43)
                         {
@@ -3375,7 +3375,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_64E(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 1.50) / 2.00 + 5.20);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 1.50) / 2.00 + 5.20);
                         }
                         else if (Rdp > 27 || Gdp > 27 || Bdp > 27)
                         {
@@ -3387,7 +3387,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_64E(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 3.00) / 3.00 + 7.40);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 3.00) / 3.00 + 7.40);
                         }
                         else
                         {
@@ -3399,7 +3399,7 @@ namespace Color_Dithering
                             {
                                 v = Glbl.Pat_Dither_Matrix_64E(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                             }
-                            v = (int)((double)v + (((double)v - (double)v * 1.02) + (fs_div) * 3.40) / 3.00 + 6.80);
+                            v = (int)(v + ((v - v * 1.02) + (fs_div) * 3.40) / 3.00 + 6.80);
                         }
                     }
 
@@ -3408,97 +3408,97 @@ namespace Color_Dithering
                         if (Rdp > 245 || Gdp > 245 || Bdp > 245)
                         {
                             v = Glbl.Pat_Dither_Matrix_16A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 6.30) / 4.00 + 5.70);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 6.30) / 4.00 + 5.70);
                         }
                         else if (Rdp > 235 || Gdp > 235 || Bdp > 235)
                         {
                             v = Glbl.Pat_Dither_Matrix_16A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 5.40) / 4.00 + 5.20);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 5.40) / 4.00 + 5.20);
                         }
                         else if (Rdp > 224 || Gdp > 224 || Bdp > 224)
                         {
                             v = Glbl.Pat_Dither_Matrix_16A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 5.40) / 4.00 + 4.70);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 5.40) / 4.00 + 4.70);
                         }
                         else if (Rdp > 212 || Gdp > 212 || Bdp > 212)
                         {
                             v = Glbl.Pat_Dither_Matrix_16A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 5.40) / 4.00 + 5.40);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 5.40) / 4.00 + 5.40);
                         }
                         else if (Rdp > 200 || Gdp > 200 || Bdp > 200)
                         {
                             v = Glbl.Pat_Dither_Matrix_16A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 4.20) / 4.00 + 5.00);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 4.20) / 4.00 + 5.00);
                         }
                         else if (Rdp > 187 || Gdp > 187 || Bdp > 187)
                         {
                             v = Glbl.Pat_Dither_Matrix_16A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 2.80) / 4.00 + 3.60);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 2.80) / 4.00 + 3.60);
                         }
                         else if (Rdp > 174 || Gdp > 174 || Bdp > 174)
                         {
                             v = Glbl.Pat_Dither_Matrix_16B(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 3.40) / 4.00 + 3.50);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 3.40) / 4.00 + 3.50);
                         }
                         else if (Rdp > 161 || Gdp > 161 || Bdp > 161)
                         {
                             v = Glbl.Pat_Dither_Matrix_16B(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 4.00) / 5.00 + 3.30);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 4.00) / 5.00 + 3.30);
                         }
                         else if (Rdp > 143 || Gdp > 143 || Bdp > 143)
                         {
                             v = Glbl.Pat_Dither_Matrix_16B(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 4.00) / 6.00 + 2.90);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 4.00) / 6.00 + 2.90);
                         }
                         else if (Rdp > 115 || Gdp > 115 || Bdp > 115)
                         {
                             v = Glbl.Pat_Dither_Matrix_16C(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 4.40) / 8.00 + 2.80);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 4.40) / 8.00 + 2.80);
                         }
                         else if (Rdp > 100 || Gdp > 100 || Bdp > 100)
                         {
                             v = Glbl.Pat_Dither_Matrix_16C(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 1.40) / 2.00 + 3.30);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 1.40) / 2.00 + 3.30);
                         }
                         else if (Rdp > 75 || Gdp > 75 || Bdp > 75)
                         {
                             v = Glbl.Pat_Dither_Matrix_16D(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.38 + (fs_div) * 2.90) / 6.00 + 2.80);
+                            v = (int)(v + (v - v * 1.38 + (fs_div) * 2.90) / 6.00 + 2.80);
                         }
                         else if (Rdp > 55 || Gdp > 55 || Bdp > 55)
                         {
                             v = Glbl.Pat_Dither_Matrix_16D(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.48 + (fs_div) * 2.90) / 6.00 + 3.50);
+                            v = (int)(v + (v - v * 1.48 + (fs_div) * 2.90) / 6.00 + 3.50);
                         }
                         else if (Rdp > 45 || Gdp > 45 || Bdp > 45)
                         {
                             v = Glbl.Pat_Dither_Matrix_16D(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.11 + (fs_div) * 2.90) / 5.00 + 3.00);
+                            v = (int)(v + (v - v * 1.11 + (fs_div) * 2.90) / 5.00 + 3.00);
                         }
                         else if (Rdp > 35 || Gdp > 35 || Bdp > 35)
                         {
                             v = Glbl.Pat_Dither_Matrix_16D(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.22 + (fs_div) * 2.40) / 4.50 + 3.10);
+                            v = (int)(v + (v - v * 1.22 + (fs_div) * 2.40) / 4.50 + 3.10);
                         }
                         else if (Rdp > 23 || Gdp > 23 || Bdp > 23)
                         {
                             v = Glbl.Pat_Dither_Matrix_16D(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.02 + (fs_div) * 2.40) / 4.50 + 2.00);
+                            v = (int)(v + (v - v * 1.02 + (fs_div) * 2.40) / 4.50 + 2.00);
                         }
                         else if (Rdp > 11 || Gdp > 11 || Bdp > 11)
                         {
                             v = Glbl.Pat_Dither_Matrix_16D(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.22 + (fs_div) * 3.10) / 6.00 + 1.60);
+                            v = (int)(v + (v - v * 1.22 + (fs_div) * 3.10) / 6.00 + 1.60);
                         }
                         else if (Rdp > 3 || Gdp > 3 || Bdp > 3)
                         {
                             v = Glbl.Pat_Dither_Matrix_16D(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.22 + (fs_div) * 3.40) / 6.00 + 1.90);
+                            v = (int)(v + (v - v * 1.22 + (fs_div) * 3.40) / 6.00 + 1.90);
                         }
                         else
                         {
                             v = Glbl.Pat_Dither_Matrix_16E(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                            v = (int)((double)v + ((double)v - (double)v * 1.00 + (fs_div) * 2.50) / 5.00 + 2.80);
+                            v = (int)(v + (v - v * 1.00 + (fs_div) * 2.50) / 5.00 + 2.80);
                         }
                     }
                     else if (y <= 0)//8
@@ -3553,28 +3553,28 @@ namespace Color_Dithering
                                 {
                                     // The band limits fall by 3 per gamma step. At +1 gamma the
                                     // top band starts above 244 instead of 247.
-                                    if (Rdp > 247 + (int)((double)Glbl.Gamma_Pluse_or_Minus * -3.00) || Gdp > 247 + (int)((double)Glbl.Gamma_Pluse_or_Minus * -3.00) ||
-                                        Bdp > 247 + (int)((double)Glbl.Gamma_Pluse_or_Minus * -3.00))
+                                    if (Rdp > 247 + (int)(Glbl.Gamma_Pluse_or_Minus * -3.00) || Gdp > 247 + (int)(Glbl.Gamma_Pluse_or_Minus * -3.00) ||
+                                        Bdp > 247 + (int)(Glbl.Gamma_Pluse_or_Minus * -3.00))
                                     {
                                         v = Glbl.Pat_Dither_Matrix_PC88_tp1_8B(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                                        v = v + (int)((double)depth_org * (0.004));
+                                        v = v + (int)(depth_org * (0.004));
                                     }
-                                    else if (Rdp > 198 + (int)((double)Glbl.Gamma_Pluse_or_Minus * -3.00) || Gdp > 198 + (int)((double)Glbl.Gamma_Pluse_or_Minus * -3.00) ||
-                                        Bdp > 198 + (int)((double)Glbl.Gamma_Pluse_or_Minus * -3.00))
+                                    else if (Rdp > 198 + (int)(Glbl.Gamma_Pluse_or_Minus * -3.00) || Gdp > 198 + (int)(Glbl.Gamma_Pluse_or_Minus * -3.00) ||
+                                        Bdp > 198 + (int)(Glbl.Gamma_Pluse_or_Minus * -3.00))
                                     {
                                         v = Glbl.Pat_Dither_Matrix_PC88_tp1_8B(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                                        v = v + (int)((double)depth_org * (0.005));
+                                        v = v + (int)(depth_org * (0.005));
                                     }
-                                    else if (Rdp > 88 + (int)((double)Glbl.Gamma_Pluse_or_Minus * -3.00) || Gdp > 88 + (int)((double)Glbl.Gamma_Pluse_or_Minus * -3.00) ||
-                                        Bdp > 88 + (int)((double)Glbl.Gamma_Pluse_or_Minus * -3.00))
+                                    else if (Rdp > 88 + (int)(Glbl.Gamma_Pluse_or_Minus * -3.00) || Gdp > 88 + (int)(Glbl.Gamma_Pluse_or_Minus * -3.00) ||
+                                        Bdp > 88 + (int)(Glbl.Gamma_Pluse_or_Minus * -3.00))
                                     {
                                         v = Glbl.Pat_Dither_Matrix_PC88_tp1_8B(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                                        v = v + (int)((double)depth_org * (0.011));
+                                        v = v + (int)(depth_org * (0.011));
                                     }
                                     else
                                     {
                                         v = Glbl.Pat_Dither_Matrix_PC88_tp1_8B(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                                        v = v + (int)((double)depth_org * (0.004));
+                                        v = v + (int)(depth_org * (0.004));
                                     }
                                     // Very faint channels (4..11) get fixed-position boosts or
                                     // forced black at set offsets in repeating tiles, so
@@ -3594,28 +3594,28 @@ namespace Color_Dithering
                                 }
                                 else
                                 {
-                                    if (Rdp > 241 + (int)((double)Glbl.Gamma_Pluse_or_Minus * -3.00) || Gdp > 241 + (int)((double)Glbl.Gamma_Pluse_or_Minus * -3.00) ||
-                                       Bdp > 241 + (int)((double)Glbl.Gamma_Pluse_or_Minus * -3.00))
+                                    if (Rdp > 241 + (int)(Glbl.Gamma_Pluse_or_Minus * -3.00) || Gdp > 241 + (int)(Glbl.Gamma_Pluse_or_Minus * -3.00) ||
+                                       Bdp > 241 + (int)(Glbl.Gamma_Pluse_or_Minus * -3.00))
                                     {
                                         v = Glbl.Pat_Dither_Matrix_PC88_tp1_8B(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                                        v = v + (int)((double)depth_org * (0.005));
+                                        v = v + (int)(depth_org * (0.005));
                                     }
-                                    else if (Rdp > 198 + (int)((double)Glbl.Gamma_Pluse_or_Minus * -3.00) || Gdp > 198 + (int)((double)Glbl.Gamma_Pluse_or_Minus * -3.00) ||
-                                        Bdp > 198 + (int)((double)Glbl.Gamma_Pluse_or_Minus * -3.00))
+                                    else if (Rdp > 198 + (int)(Glbl.Gamma_Pluse_or_Minus * -3.00) || Gdp > 198 + (int)(Glbl.Gamma_Pluse_or_Minus * -3.00) ||
+                                        Bdp > 198 + (int)(Glbl.Gamma_Pluse_or_Minus * -3.00))
                                     {
                                         v = Glbl.Pat_Dither_Matrix_PC88_tp1_8B(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                                        v = v - (int)((double)depth_org * (0.004));
+                                        v = v - (int)(depth_org * (0.004));
                                     }
-                                    else if (Rdp > 88 + (int)((double)Glbl.Gamma_Pluse_or_Minus * -3.00) || Gdp > 88 + (int)((double)Glbl.Gamma_Pluse_or_Minus * -3.00) ||
-                                        Bdp > 88 + (int)((double)Glbl.Gamma_Pluse_or_Minus * -3.00))
+                                    else if (Rdp > 88 + (int)(Glbl.Gamma_Pluse_or_Minus * -3.00) || Gdp > 88 + (int)(Glbl.Gamma_Pluse_or_Minus * -3.00) ||
+                                        Bdp > 88 + (int)(Glbl.Gamma_Pluse_or_Minus * -3.00))
                                     {
                                         v = Glbl.Pat_Dither_Matrix_PC88_tp1_8B(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                                        v = v + (int)((double)depth_org * (0.006));
+                                        v = v + (int)(depth_org * (0.006));
                                     }
                                     else
                                     {
                                         v = Glbl.Pat_Dither_Matrix_PC88_tp1_8B(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
-                                        v = v + (int)((double)depth_org * (0.004));
+                                        v = v + (int)(depth_org * (0.004));
                                     }
                                     if (3 < Rdp && Rdp < 12 && j % 8 < 3 && i % 8 < 3 && v >= 15) { v = 16; R_val = R_val + 6; }
                                     if (3 < Gdp && Gdp < 12 && j % 8 < 3 && i % 8 < 3 && v >= 15) { v = 16; G_val = G_val + 6; }
@@ -3720,9 +3720,9 @@ namespace Color_Dithering
                                 {
                                     v = Glbl.Pat_Dither_Matrix_PC88_tp2_8A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                                     if (v > 14 && v < 18) { v++; }
-                                    if ((8 - 2) <= v) { v = v + (int)((double)(255 - depth_org) * 0.003); }
-                                    else if (4 > v) { v = v + (int)((double)(255 - depth_org) * 0.002); }
-                                    else if (4 <= v && v < (8 - 2)) { v = v + (int)((double)(255 - depth_org) * 0.003); }
+                                    if ((8 - 2) <= v) { v = v + (int)((255 - depth_org) * 0.003); }
+                                    else if (4 > v) { v = v + (int)((255 - depth_org) * 0.002); }
+                                    else if (4 <= v && v < (8 - 2)) { v = v + (int)((255 - depth_org) * 0.003); }
 
                                     if (3 < Rdp && Rdp < 11 && j % 8 < 5 && i % 8 < 5 && v >= 15) { v = 16; R_val = R_val + 5; }
                                     if (3 < Gdp && Gdp < 11 && j % 8 < 5 && i % 8 < 5 && v >= 15) { v = 16; G_val = G_val + 5; }
@@ -3736,9 +3736,9 @@ namespace Color_Dithering
                                 {
                                     v = Glbl.Pat_Dither_Matrix_PC88_tp2_8A(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                                     if (v > 14 && v < 18) { v++; }
-                                    if ((8 - 2) <= v) { v = v + (int)((double)(255 - depth_org) * 0.003); }
-                                    else if (4 > v) { v = v + (int)((double)(255 - depth_org) * 0.002); }
-                                    else if (4 <= v && v < (8 - 2)) { v = v + (int)((double)(255 - depth_org) * 0.003); }
+                                    if ((8 - 2) <= v) { v = v + (int)((255 - depth_org) * 0.003); }
+                                    else if (4 > v) { v = v + (int)((255 - depth_org) * 0.002); }
+                                    else if (4 <= v && v < (8 - 2)) { v = v + (int)((255 - depth_org) * 0.003); }
 
                                     if (3 < Rdp && Rdp < 11 && j % 8 < 5 && i % 8 < 5 && v >= 15) { v = 16; R_val = R_val + 5; }
                                     if (3 < Gdp && Gdp < 11 && j % 8 < 5 && i % 8 < 5 && v >= 15) { v = 16; G_val = G_val + 5; }
@@ -3802,10 +3802,10 @@ namespace Color_Dithering
                             // are pulled down, which raises saturation before quantising.
                             if (R_val >= color_table_min && R_val <= color_table_max && G_val >= color_table_min && G_val <= color_table_max && B_val >= color_table_min && B_val <= color_table_max)
                             {
-                                blackdark = (int)((double)(R_val + G_val + B_val) / 3.00);
-                                if ((int)(R_val - blackdark) >= 3) { R_val = blackdark + (int)((double)Math.Abs(R_val - blackdark) * 1.05); } else { R_val = blackdark - (int)((double)Math.Abs(R_val - blackdark) * 1.02); }
-                                if ((int)(G_val - blackdark) >= 3) { G_val = blackdark + (int)((double)Math.Abs(G_val - blackdark) * 1.05); } else { G_val = blackdark - (int)((double)Math.Abs(G_val - blackdark) * 1.02); }
-                                if ((int)(B_val - blackdark) >= 3) { B_val = blackdark + (int)((double)Math.Abs(B_val - blackdark) * 1.05); } else { B_val = blackdark - (int)((double)Math.Abs(B_val - blackdark) * 1.02); }
+                                blackdark = (int)((R_val + G_val + B_val) / 3.00);
+                                if ((int)(R_val - blackdark) >= 3) { R_val = blackdark + (int)(Math.Abs(R_val - blackdark) * 1.05); } else { R_val = blackdark - (int)(Math.Abs(R_val - blackdark) * 1.02); }
+                                if ((int)(G_val - blackdark) >= 3) { G_val = blackdark + (int)(Math.Abs(G_val - blackdark) * 1.05); } else { G_val = blackdark - (int)(Math.Abs(G_val - blackdark) * 1.02); }
+                                if ((int)(B_val - blackdark) >= 3) { B_val = blackdark + (int)(Math.Abs(B_val - blackdark) * 1.05); } else { B_val = blackdark - (int)(Math.Abs(B_val - blackdark) * 1.02); }
                             }
                             if (R_val >= 128)
                             {
@@ -3899,31 +3899,31 @@ namespace Color_Dithering
                         switch (y)
                         {
                             case 0:
-                                color_table_threshold = (int)((double)color_table_min + (double)(color_table_max - color_table_min) * 0.33 * 3.00 - 1.00) + Glbl.Dither_Grayblack_Threshold;
+                                color_table_threshold = (int)(color_table_min + (color_table_max - color_table_min) * 0.33 * 3.00 - 1.00) + Glbl.Dither_Grayblack_Threshold;
                                 break;
                             case 1:
-                                color_table_threshold = (int)((double)color_table_min + (double)(color_table_max - color_table_min) * 0.33 * 3.00 + 1.00) + Glbl.Dither_Grayblack_Threshold;
+                                color_table_threshold = (int)(color_table_min + (color_table_max - color_table_min) * 0.33 * 3.00 + 1.00) + Glbl.Dither_Grayblack_Threshold;
                                 break; //16
                             case 2:
-                                color_table_threshold = (int)((double)color_table_min + (double)(color_table_max - color_table_min) * 0.33 * 3.00 + 9.00) + Glbl.Dither_Grayblack_Threshold;
+                                color_table_threshold = (int)(color_table_min + (color_table_max - color_table_min) * 0.33 * 3.00 + 9.00) + Glbl.Dither_Grayblack_Threshold;
                                 break; //27
                             case 3:
-                                color_table_threshold = (int)((double)color_table_min + (double)(color_table_max - color_table_min) * 0.33 * 3.00 + 6.00) + Glbl.Dither_Grayblack_Threshold;
+                                color_table_threshold = (int)(color_table_min + (color_table_max - color_table_min) * 0.33 * 3.00 + 6.00) + Glbl.Dither_Grayblack_Threshold;
                                 break; //64
                             case 4:
-                                color_table_threshold = (int)((double)color_table_min + (double)(color_table_max - color_table_min) * 0.28 * 3.00 + 2.00) + Glbl.Dither_Grayblack_Threshold;
+                                color_table_threshold = (int)(color_table_min + (color_table_max - color_table_min) * 0.28 * 3.00 + 2.00) + Glbl.Dither_Grayblack_Threshold;
                                 break; //125
                             case 5:
-                                color_table_threshold = (int)((double)color_table_min + (double)(color_table_max - color_table_min) * 0.28 * 3.00 + 4.00) + Glbl.Dither_Grayblack_Threshold;
+                                color_table_threshold = (int)(color_table_min + (color_table_max - color_table_min) * 0.28 * 3.00 + 4.00) + Glbl.Dither_Grayblack_Threshold;
                                 break; //216
                             case 6:
-                                color_table_threshold = (int)((double)color_table_min + (double)(color_table_max - color_table_min) * 0.28 * 3.00 + 2.00) + Glbl.Dither_Grayblack_Threshold;
+                                color_table_threshold = (int)(color_table_min + (color_table_max - color_table_min) * 0.28 * 3.00 + 2.00) + Glbl.Dither_Grayblack_Threshold;
                                 break; //343
                             case 7:
-                                color_table_threshold = (int)((double)color_table_min + (double)(color_table_max - color_table_min) * 0.28 * 3.00 + 1.00) + Glbl.Dither_Grayblack_Threshold;
+                                color_table_threshold = (int)(color_table_min + (color_table_max - color_table_min) * 0.28 * 3.00 + 1.00) + Glbl.Dither_Grayblack_Threshold;
                                 break; //512
                             default:
-                                color_table_threshold = (int)((double)color_table_min + (double)(color_table_max - color_table_min) * 0.28 * 3.00) + Glbl.Dither_Grayblack_Threshold;
+                                color_table_threshold = (int)(color_table_min + (color_table_max - color_table_min) * 0.28 * 3.00) + Glbl.Dither_Grayblack_Threshold;
                                 break;
                         }
 
@@ -4072,7 +4072,7 @@ namespace Color_Dithering
                         Fm1.FmSetPixelColor(j, i, A_val, R_val, G_val, B_val); //設定した色を座標(x,y)のドットにセットする
                     }
                 }
-                percent = (int)((double)i / (double)(Glbl.Image_Y_Height - 1) * 100.00 + 1.00);
+                percent = (int)((double)i / (Glbl.Image_Y_Height - 1) * 100.00 + 1.00);
 
                 if (percent != percent_old)
                 {

@@ -773,13 +773,12 @@ namespace Color_Dithering
                             pat_val >= 75) // 1 ゆうれい
                         {
                             // Near-neutral input (differences under 10) becomes light gray
-                            // whenever red is at least 15. The condition pat_val − pat_val + 15
-                            // reduces to the constant 15.
+                            // whenever red is at least 15.
                             if (Math.Abs(color_R - color_G) < 10 &&
                                 Math.Abs(color_R - color_B) < 10 &&
                                 Math.Abs(color_B - color_G) < 10) // Gray
                             {
-                                if (color_R >= pat_val - pat_val + 15)
+                                if (color_R >= 15)
                                 {
                                     color_R = 168;
                                     color_G = 169;
@@ -1868,8 +1867,6 @@ namespace Color_Dithering
 
                         //処理 ---------
 
-                        pat_val_org = pat_val;
-
                         // Uses the biased maximum: red −2, blue +4. A neutral 100/100/100
                         // therefore counts as 104.
                         max_color_val = max_color_value(color_R, color_G, color_B);
@@ -2186,7 +2183,6 @@ namespace Color_Dithering
                                     color_R = color_tmp_R;
                                     color_G = color_tmp_G;
                                     color_B = color_tmp_B;
-                                    pat_val = pat_val_org;
                                     pat_val = (int)(pat_val_org * 5.50);
                                     if (color_R >= pat_val)
                                     {
@@ -2272,7 +2268,6 @@ namespace Color_Dithering
                                     color_R = color_tmp_R;
                                     color_G = color_tmp_G;
                                     color_B = color_tmp_B;
-                                    pat_val = pat_val_org;
                                     pat_val = (int)(pat_val_org * 5.2);
                                     if (color_R >= pat_val)
                                     {
@@ -2339,7 +2334,6 @@ namespace Color_Dithering
                                     color_R = color_tmp_R;
                                     color_G = color_tmp_G;
                                     color_B = color_tmp_B;
-                                    pat_val = pat_val_org;
                                     pat_val = (int)(pat_val_org * 5.0);
                                     // Both outcomes are 0 on every channel, so a pixel that failed
                                     // the dark-gray pass stays black.
@@ -2893,7 +2887,6 @@ namespace Color_Dithering
                         depth_tp1 = max_color_value(Rtp1, Gtp1, Btp1);
                         depth_tp2 = max_color_value(Rtp2, Gtp2, Btp2);
                     }
-                    blackdark = (int)((R_val + G_val + B_val) / 3.00);
 
                     // y only takes 0..7 from the combo mapping above, so the 999, 777, 444 and 555
                     // blocks do not run.
@@ -3695,16 +3688,16 @@ namespace Color_Dithering
 
                                 if (4 < Rdp && Rdp < 11)
                                 {
-                                    if (j % 8 > 5 || i % 8 > 6) { if (v == 16) { v = 16; R_val = R_val + 5; } }
+                                    if (j % 8 > 5 || i % 8 > 6) { if (v == 16) { R_val = R_val + 5; } }
                                 }
                                 if (4 < Gdp && Gdp < 11)
                                 {
-                                    if (j % 8 > 5 || i % 8 > 6) { if (v == 16) { v = 16; G_val = G_val + 5; } }
+                                    if (j % 8 > 5 || i % 8 > 6) { if (v == 16) { G_val = G_val + 5; } }
                                 }
 
                                 if (4 < Bdp && Bdp < 11)
                                 {
-                                    if (j % 8 > 5 || i % 8 > 6) { if (v == 16) { v = 16; B_val = B_val + 5; } }
+                                    if (j % 8 > 5 || i % 8 > 6) { if (v == 16) { B_val = B_val + 5; } }
                                 }
 
                                 if (15 < Rdp && Rdp < 40) { if (j % 8 > 5 || i % 8 > 6) { if (v == 8) { v = 16; } } }
@@ -3755,16 +3748,16 @@ namespace Color_Dithering
 
                                 if (4 < Rdp && Rdp < 11)
                                 {
-                                    if (j % 8 > 5 || i % 8 > 6) { if (v == 16) { v = 16; R_val = R_val + 5; } }
+                                    if (j % 8 > 5 || i % 8 > 6) { if (v == 16) { R_val = R_val + 5; } }
                                 }
                                 if (4 < Gdp && Gdp < 11)
                                 {
-                                    if (j % 8 > 5 || i % 8 > 6) { if (v == 16) { v = 16; G_val = G_val + 5; } }
+                                    if (j % 8 > 5 || i % 8 > 6) { if (v == 16) { G_val = G_val + 5; } }
                                 }
 
                                 if (4 < Bdp && Bdp < 11)
                                 {
-                                    if (j % 8 > 5 || i % 8 > 6) { if (v == 16) { v = 16; B_val = B_val + 5; } }
+                                    if (j % 8 > 5 || i % 8 > 6) { if (v == 16) { B_val = B_val + 5; } }
                                 }
 
                                 if (15 < Rdp && Rdp < 40) { if (j % 8 > 5 || i % 8 > 6) { if (v == 8) { v = 16; } } }
@@ -3803,9 +3796,9 @@ namespace Color_Dithering
                             if (R_val >= color_table_min && R_val <= color_table_max && G_val >= color_table_min && G_val <= color_table_max && B_val >= color_table_min && B_val <= color_table_max)
                             {
                                 blackdark = (int)((R_val + G_val + B_val) / 3.00);
-                                if ((int)(R_val - blackdark) >= 3) { R_val = blackdark + (int)(Math.Abs(R_val - blackdark) * 1.05); } else { R_val = blackdark - (int)(Math.Abs(R_val - blackdark) * 1.02); }
-                                if ((int)(G_val - blackdark) >= 3) { G_val = blackdark + (int)(Math.Abs(G_val - blackdark) * 1.05); } else { G_val = blackdark - (int)(Math.Abs(G_val - blackdark) * 1.02); }
-                                if ((int)(B_val - blackdark) >= 3) { B_val = blackdark + (int)(Math.Abs(B_val - blackdark) * 1.05); } else { B_val = blackdark - (int)(Math.Abs(B_val - blackdark) * 1.02); }
+                                if (R_val - blackdark >= 3) { R_val = blackdark + (int)(Math.Abs(R_val - blackdark) * 1.05); } else { R_val = blackdark - (int)(Math.Abs(R_val - blackdark) * 1.02); }
+                                if (G_val - blackdark >= 3) { G_val = blackdark + (int)(Math.Abs(G_val - blackdark) * 1.05); } else { G_val = blackdark - (int)(Math.Abs(G_val - blackdark) * 1.02); }
+                                if (B_val - blackdark >= 3) { B_val = blackdark + (int)(Math.Abs(B_val - blackdark) * 1.05); } else { B_val = blackdark - (int)(Math.Abs(B_val - blackdark) * 1.02); }
                             }
                             if (R_val >= 128)
                             {

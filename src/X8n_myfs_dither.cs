@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using System.Drawing.Imaging;
 using System.Threading.Tasks;
 using System.Threading;
-using TaskCanceledException = System.Threading.Tasks.TaskCanceledException;
-using Thread = System.Threading.Thread;
 using System.Drawing.Drawing2D;
 
 namespace Color_Dithering

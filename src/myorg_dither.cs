@@ -6,16 +6,9 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 
 using System.Threading;
-using System.Resources;
 
-using System.Net.NetworkInformation;
-using System.Security.Policy;
-using System.Media;
 using System.Drawing.Imaging;
-using Microsoft.Win32;
 using System.Drawing.Drawing2D;
-
-using System.Reflection.Emit;
 
 namespace Color_Dithering
 {

@@ -36,26 +36,26 @@ namespace Color_Dithering
 	{
 	  Bitmap bmpMem = null;
 
-	  int error = 0;
+	  int vector = 0;
 
-	  int k1, i, j;
+	  int last_diagonal, i, walk_y;
 
-	  int ky = 0;
-	  int ky_prev = 0;
+	  int walk_x = 0;
+	  int progress_val = 0;
 	  int progress_old = 0;
 
 	  int memPixSize = 0;
 	  int bmpMemWidth = 0, bmpMemHeight = 0;
 
-	  int r19 = 0;
-	  int r2 = 0;
+	  int loop_y = 0;
+	  int loop_x = 0;
 
-	  int r3, r4, r5;
+	  int step_down, step_up, rnd_val;
 
 	  int x = 1234567;
 	  int y = 4292874;
 
-	  int col1 = Glbl.ComboBox2_Parameter;
+	  int color_mode = Glbl.ComboBox2_Parameter;
 
 	  //グローバル変数パラメータをセット
 
@@ -124,7 +124,7 @@ namespace Color_Dithering
 	  //**************************************************************************
 	  //-----代入------Mem-------------------------
 
-	  k1 = Glbl.Image_X_Width + Glbl.Image_Y_Height - 1;
+	  last_diagonal = Glbl.Image_X_Width + Glbl.Image_Y_Height - 1;
 
 	  Task.Factory.StartNew(() =>
 	  {
@@ -174,13 +174,13 @@ namespace Color_Dithering
 
 	  if (Glbl.FS_canvas_OtherRGBRandomValue_Set)
 	  {
-		for (r19 = 0; r19 < Glbl.Image_Y_Height; r19++)
+		for (loop_y = 0; loop_y < Glbl.Image_Y_Height; loop_y++)
 		{
 		  // y advances by width plus the row index, so each row starts the scramble from a
 		  // different mix.
-		  y = y + Glbl.Image_X_Width + r19;
+		  y = y + Glbl.Image_X_Width + loop_y;
 
-		  for (r2 = 0; r2 < Glbl.Image_X_Width; r2++)
+		  for (loop_x = 0; loop_x < Glbl.Image_X_Width; loop_x++)
 		  {
 
 			// Xorshift-style scramble of x, mixed with a per-row y. The noise is seeded from fixed
@@ -201,11 +201,11 @@ namespace Color_Dithering
 			string mojiretu = Convert.ToString(x);
 
 			// Concatenating the int 1 appends the digit "1" to the last four digits before
-			// parsing. For example, "4567" becomes 45671, and 45671 % 20 = 11. r5 therefore lies
+			// parsing. For example, "4567" becomes 45671, and 45671 % 20 = 11. rnd_val therefore lies
 			// in 0..19, so each seed offset lies in -7..+12.
-			r5 = Convert.ToInt32(mojiretu.Substring(mojiretu.Length - 4, 4) + 1) % 20;
+			rnd_val = Convert.ToInt32(mojiretu.Substring(mojiretu.Length - 4, 4) + 1) % 20;
 
-			line_r1[r19, r2] = line_r1[r19, r2] - 7 + r5;
+			line_r1[loop_y, loop_x] = line_r1[loop_y, loop_x] - 7 + rnd_val;
 
 			x ^= (x << 23);
 			x ^= (x >> 7);
@@ -220,9 +220,9 @@ namespace Color_Dithering
 
 			mojiretu = Convert.ToString(x);
 
-			r5 = Convert.ToInt32(mojiretu.Substring(mojiretu.Length - 4, 4) + 1) % 20;
+			rnd_val = Convert.ToInt32(mojiretu.Substring(mojiretu.Length - 4, 4) + 1) % 20;
 
-			line_g1[r19, r2] = line_g1[r19, r2] - 7 + r5;
+			line_g1[loop_y, loop_x] = line_g1[loop_y, loop_x] - 7 + rnd_val;
 
 
 			x ^= (x << 23);
@@ -237,9 +237,9 @@ namespace Color_Dithering
 
 			mojiretu = Convert.ToString(x);
 
-			r5 = Convert.ToInt32(mojiretu.Substring(mojiretu.Length - 4, 4) + 1) % 20;
+			rnd_val = Convert.ToInt32(mojiretu.Substring(mojiretu.Length - 4, 4) + 1) % 20;
 
-			line_b1[r19, r2] = line_b1[r19, r2] - 7 + r5;
+			line_b1[loop_y, loop_x] = line_b1[loop_y, loop_x] - 7 + rnd_val;
 
 
 		  }
@@ -247,12 +247,12 @@ namespace Color_Dithering
 	  }
 	  else
 	  {
-		for (r19 = 0; r19 < Glbl.Image_Y_Height; r19++)
+		for (loop_y = 0; loop_y < Glbl.Image_Y_Height; loop_y++)
 		{
 
-		  y = y + Glbl.Image_X_Width + r19;
+		  y = y + Glbl.Image_X_Width + loop_y;
 
-		  for (r2 = 0; r2 < Glbl.Image_X_Width; r2++)
+		  for (loop_x = 0; loop_x < Glbl.Image_X_Width; loop_x++)
 		  {
 
 			x ^= (x << 23);
@@ -267,11 +267,11 @@ namespace Color_Dithering
 
 			string mojiretu = Convert.ToString(x);
 
-			r5 = Convert.ToInt32(mojiretu.Substring(mojiretu.Length - 4, 4) + 1) % 20;
+			rnd_val = Convert.ToInt32(mojiretu.Substring(mojiretu.Length - 4, 4) + 1) % 20;
 
-			line_r1[r19, r2] = line_r1[r19, r2] - 7 + r5;
-			line_g1[r19, r2] = line_g1[r19, r2] - 7 + r5;
-			line_b1[r19, r2] = line_b1[r19, r2] - 7 + r5;
+			line_r1[loop_y, loop_x] = line_r1[loop_y, loop_x] - 7 + rnd_val;
+			line_g1[loop_y, loop_x] = line_g1[loop_y, loop_x] - 7 + rnd_val;
+			line_b1[loop_y, loop_x] = line_b1[loop_y, loop_x] - 7 + rnd_val;
 
 
 		  }
@@ -279,14 +279,14 @@ namespace Color_Dithering
 	  }
 
 	  //----------------------------------------------
-	  r3 = 0;
-	  r4 = 0 - Glbl.Image_Y_Height;
-	  ky = 0;
-	  ky_prev = 0;
+	  step_down = 0;
+	  step_up = 0 - Glbl.Image_Y_Height;
+	  walk_x = 0;
+	  progress_val = 0;
 
 	  //-------------------------------------------------------------------------
 
-	  for (i = 0; i <= k1; i++)
+	  for (i = 0; i <= last_diagonal; i++)
 	  {
 
 		// Keeps the form responsive so a stop request can set Stop_flag to 2 between diagonals.
@@ -305,25 +305,25 @@ namespace Color_Dithering
 		if (Math.Abs(i) % 2 == 0)
 		{
 
-		  ky = i;
-		  j = 0;
-		  error = 0;
+		  walk_x = i;
+		  walk_y = 0;
+		  vector = 0;
 
-		  // ky can start past the right edge or go negative. Out-of-image cells are skipped by
+		  // walk_x can start past the right edge or go negative. Out-of-image cells are skipped by
 		  // bmp_area_check, but they still flip the diffusion-matrix selector.
-		  for (r3 = 0; r3 < Glbl.Image_Y_Height; r3++)
+		  for (step_down = 0; step_down < Glbl.Image_Y_Height; step_down++)
 		  {
 
-			if (bmp_area_check(ky, j, 0, 0))
+			if (bmp_area_check(walk_x, walk_y, 0, 0))
 			{
 
-			  if (col1 == 1)
+			  if (color_mode == 1)
 			  {
-				fs_engine1(ky, j, error, 256, 0, memPixSize, Fm1);
+				fs_engine1(walk_x, walk_y, vector, 256, 0, memPixSize, Fm1);
 			  }
 			  else
 			  {
-				fs_engine2(ky, j, error, 999, 0, memPixSize, Fm1);
+				fs_engine2(walk_x, walk_y, vector, 999, 0, memPixSize, Fm1);
 			  }
 
 			}
@@ -331,7 +331,7 @@ namespace Color_Dithering
 			{
 			  // Stepping outside the image switches which of the two matrices the next in-image
 			  // pixel uses.
-			  if (dither_vecter1 == 0 && 0 <= ky)
+			  if (dither_vecter1 == 0 && 0 <= walk_x)
 			  {
 				dither_vecter1 = 1;
 				dither_vecter2 = 0;
@@ -343,8 +343,8 @@ namespace Color_Dithering
 			  }
 			}
 
-			ky = ky - 1;
-			j = j + 1;
+			walk_x = walk_x - 1;
+			walk_y = walk_y + 1;
 
 		  }
 
@@ -358,35 +358,35 @@ namespace Color_Dithering
 		  dither_vecter1 = 0;        //error diffusion vecter 0
 		  dither_vecter2 = 1;        //error diffusion vecter 1 
 
-		  // Starting x for the odd walk. For example, with height 3 and i = 5, ky = -2 + 5 = 3 at
-		  // y = 2, and ky then rises while y falls.
-		  ky = 0 - (Glbl.Image_Y_Height - 1) + i;
+		  // Starting x for the odd walk. For example, with height 3 and i = 5, walk_x = -2 + 5 = 3 at
+		  // walk_y = 2, and walk_x then rises while walk_y falls.
+		  walk_x = 0 - (Glbl.Image_Y_Height - 1) + i;
 
-		  j = Glbl.Image_Y_Height - 1;
-		  error = 1;
-		  r4 = 0 - (Glbl.Image_Y_Height - 1);
+		  walk_y = Glbl.Image_Y_Height - 1;
+		  vector = 1;
+		  step_up = 0 - (Glbl.Image_Y_Height - 1);
 
 		  // Runs height - 1 + width steps so that the full diagonal is covered whatever its start
 		  // point.
-		  for (r4 = 0 - (Glbl.Image_Y_Height - 1); r4 < Glbl.Image_X_Width; r4++)
+		  for (step_up = 0 - (Glbl.Image_Y_Height - 1); step_up < Glbl.Image_X_Width; step_up++)
 		  {
 
-			if (bmp_area_check(ky, j, 0, 0))
+			if (bmp_area_check(walk_x, walk_y, 0, 0))
 			{
 
-			  if (col1 == 1)
+			  if (color_mode == 1)
 			  {
-				fs_engine1(ky, j, error, 256, 0, memPixSize, Fm1);
+				fs_engine1(walk_x, walk_y, vector, 256, 0, memPixSize, Fm1);
 			  }
 			  else
 			  {
-				fs_engine2(ky, j, error, 999, 0, memPixSize, Fm1);
+				fs_engine2(walk_x, walk_y, vector, 999, 0, memPixSize, Fm1);
 			  }
 
 			}
 			else
 			{
-			  if (dither_vecter1 == 0 && 0 <= ky)
+			  if (dither_vecter1 == 0 && 0 <= walk_x)
 			  {
 				dither_vecter1 = 1;
 				dither_vecter2 = 0;
@@ -398,24 +398,24 @@ namespace Color_Dithering
 			  }
 			}
 
-			j = j - 1;
-			ky = ky + 1;
+			walk_y = walk_y - 1;
+			walk_x = walk_x + 1;
 
 		  }
 
 		}
 
-		// Percent done, offset by 1. For example, i = 0 reports 1, and i = k1 reports 101.
-		ky_prev = (int)((double)i / k1 * 100 + 1);
+		// Percent done, offset by 1. For example, i = 0 reports 1, and i = last_diagonal reports 101.
+		progress_val = (int)((double)i / last_diagonal * 100 + 1);
 
-		if (ky_prev != progress_old)
+		if (progress_val != progress_old)
 		{
-		  Fm1.progressTxt1_Update(ky_prev);
-		  Fm1.progressBar1_Update(ky_prev);
-		  progress_old = ky_prev;
+		  Fm1.progressTxt1_Update(progress_val);
+		  Fm1.progressBar1_Update(progress_val);
+		  progress_old = progress_val;
 		}
 
-	  }//end for ky
+	  }//end for i
 
 	  //*********************************************
 	  //**************************************************************************
@@ -429,34 +429,34 @@ namespace Color_Dithering
 
 		//***************************
 
-		Bitmap bmp21 = new Bitmap(Fm1.bmp_pic_box1.Width, Fm1.bmp_pic_box1.Height);
+		Bitmap bmpMem_new = new Bitmap(Fm1.bmp_pic_box1.Width, Fm1.bmp_pic_box1.Height);
 		Bitmap tempBmp1 = new Bitmap(Fm1.bmp_pic_box2);
 
-		Graphics gra1 = Graphics.FromImage(bmp21);
+		Graphics gra1 = Graphics.FromImage(bmpMem_new);
 		gra1.InterpolationMode = InterpolationMode.HighQualityBicubic;
 
 		// Crops the padding margin back off so the result matches the source size.
-		Rectangle r1 = new Rectangle(Glbl.ImageLeftTop_W_px, Glbl.ImageLeftTop_H_px, Fm1.bmp_pic_box1.Width, Fm1.bmp_pic_box1.Height);
-		Rectangle r12 = new Rectangle(0, 0, r1.Width, r1.Height);
-		gra1.DrawImage(tempBmp1, r12, r1, GraphicsUnit.Pixel);
+		Rectangle srcRect = new Rectangle(Glbl.ImageLeftTop_W_px, Glbl.ImageLeftTop_H_px, Fm1.bmp_pic_box1.Width, Fm1.bmp_pic_box1.Height);
+		Rectangle destRect = new Rectangle(0, 0, srcRect.Width, srcRect.Height);
+		gra1.DrawImage(tempBmp1, destRect, srcRect, GraphicsUnit.Pixel);
 
 		bmpMem.Dispose();
-		Fm1.bmp_pic_box2 = bmp21;
+		Fm1.bmp_pic_box2 = bmpMem_new;
 
 		if (!(Fm1.checkBox5.Checked))
 		{
-		  Fm1.Invoke(new PictureBox_Update2(Fm1.DlgtPictureBox2_Update), bmp21);
+		  Fm1.Invoke(new PictureBox_Update2(Fm1.DlgtPictureBox2_Update), bmpMem_new);
 		}
 
 		if (Fm1.checkBox5.Checked)
 		{
 		  // In half-height mode the top margin is halved, because the image was squashed
 		  // vertically before dithering.
-		  Rectangle r22 = new Rectangle(Glbl.ImageLeftTop_W_px, Glbl.ImageLeftTop_H_px / 2, Fm1.bmp_pic_box1.Width, Fm1.bmp_pic_box1.Height);
-		  Rectangle r21 = new Rectangle(0, 0, r22.Width, r22.Height);
-		  gra1.DrawImage(tempBmp1, r21, r22, GraphicsUnit.Pixel);
+		  Rectangle srcRect_dst = new Rectangle(Glbl.ImageLeftTop_W_px, Glbl.ImageLeftTop_H_px / 2, Fm1.bmp_pic_box1.Width, Fm1.bmp_pic_box1.Height);
+		  Rectangle destRect_dst = new Rectangle(0, 0, srcRect_dst.Width, srcRect_dst.Height);
+		  gra1.DrawImage(tempBmp1, destRect_dst, srcRect_dst, GraphicsUnit.Pixel);
 
-		  Fm1.bmp_pic_box2 = bmp21;
+		  Fm1.bmp_pic_box2 = bmpMem_new;
 
 		  Glbl.Image_X_Width = Fm1.bmp_pic_box1.Width;
 
@@ -504,8 +504,8 @@ namespace Color_Dithering
 	  Fm1.ConvertResult_ImageCopy(Fm1);
 
 	  // Reports the last computed percentage, including after a stop.
-	  Fm1.progressTxt1_Update(ky_prev);
-	  Fm1.progressBar1_Update(ky_prev);
+	  Fm1.progressTxt1_Update(progress_val);
+	  Fm1.progressBar1_Update(progress_val);
 
 	}
 	//----------------------------------------------------
@@ -513,7 +513,7 @@ namespace Color_Dithering
 	public void fs_engine1(int i, int j, int vector, int color_mode, int array_rotate_flag, long pixsize, Form1 Fm1)
 	{
 
-	  int c11, r, g, a;
+	  int b, r, g, a;
 
 	  int r13 = 249;
 	  int g13 = 248;
@@ -543,7 +543,7 @@ namespace Color_Dithering
 
 	  //-----
 
-	  c11 = byte_Image_Array[(bmp_mem_data.Width * j * 4) + (i * 4) + 0];
+	  b = byte_Image_Array[(bmp_mem_data.Width * j * 4) + (i * 4) + 0];
 	  g = byte_Image_Array[(bmp_mem_data.Width * j * 4) + (i * 4) + 1];
 	  r = byte_Image_Array[(bmp_mem_data.Width * j * 4) + (i * 4) + 2];
 	  a = byte_Image_Array[(bmp_mem_data.Width * j * 4) + (i * 4) + 3];
@@ -551,18 +551,18 @@ namespace Color_Dithering
 	  a = a & 0xff;
 	  g = g & 0xff;
 	  r = r & 0xff;
-	  c11 = c11 & 0xff;
+	  b = b & 0xff;
 
 	  //---------
 	  rr = r;
 	  rg = g;
-	  rb = c11;
+	  rb = b;
 
 	  //---------
 
 	  r = (int)(255 * Math.Pow((double)r / 255, (1 + ((Glbl.Gamma_Pluse_or_Minus + 0.6d) * 0.14d))));
 	  g = (int)(255 * Math.Pow((double)g / 255, (1 + ((Glbl.Gamma_Pluse_or_Minus + 0.6d) * 0.14d))));
-	  c11 = (int)(255 * Math.Pow((double)c11 / 255, (1 + ((Glbl.Gamma_Pluse_or_Minus + 0.6d) * 0.14d))));
+	  b = (int)(255 * Math.Pow((double)b / 255, (1 + ((Glbl.Gamma_Pluse_or_Minus + 0.6d) * 0.14d))));
 
 	  //----
 
@@ -580,9 +580,9 @@ namespace Color_Dithering
 		  g = (int)(Math.Pow(g - Glbl.FS_8color_Dither_Dark_Threshold - 100 - 50, 2.0d) / 107.0d + Glbl.FS_8color_Dither_Dark_Threshold + 115.0d + 50d);
 		}
 
-		if (c11 > (Glbl.FS_8color_Dither_Dark_Threshold + 120 + 50))
+		if (b > (Glbl.FS_8color_Dither_Dark_Threshold + 120 + 50))
 		{
-		  c11 = (int)(Math.Pow(c11 - Glbl.FS_8color_Dither_Dark_Threshold - 100 - 50, 2.0d) / 107.0d + Glbl.FS_8color_Dither_Dark_Threshold + 115.0d + 50d);
+		  b = (int)(Math.Pow(b - Glbl.FS_8color_Dither_Dark_Threshold - 100 - 50, 2.0d) / 107.0d + Glbl.FS_8color_Dither_Dark_Threshold + 115.0d + 50d);
 		}
 	  }
 
@@ -594,7 +594,7 @@ namespace Color_Dithering
 	  // r1..r3 computed here are overwritten before any use in this method.
 	  r1 = r - (int)(Math.Sqrt(r) - r) * r13;
 	  r2 = g - (int)(Math.Sqrt(g) - g) * g13;
-	  r3 = c11 - (int)(Math.Sqrt(c11) - c11) * b13;
+	  r3 = b - (int)(Math.Sqrt(b) - b) * b13;
 
 
 	  if (color_mode == 1)
@@ -606,8 +606,8 @@ namespace Color_Dithering
 		if (g < 32 && g > 2)
 		  g = g + (128 / (g + 1)) / 2;
 
-		if (c11 < 32 && c11 > 2)
-		  c11 = c11 + (128 / (c11 + 1)) / 2;
+		if (b < 32 && b > 2)
+		  b = b + (128 / (b + 1)) / 2;
 	  }
 
 
@@ -616,59 +616,59 @@ namespace Color_Dithering
 
 		// Boosts the dominant channel by up to 7%. A channel counts as dominant when it leads by
 		// more than 4. The boost is undone by the final division by 1.05.
-		if (r > (g + 4) && r > (c11 + 4))
+		if (r > (g + 4) && r > (b + 4))
 		{
 		  r = (int)(r * 1.05d);
 		  g = (int)(g * 1.03d);
-		  c11 = (int)(c11 * 1.03d);
+		  b = (int)(b * 1.03d);
 		}
-		else if (g > (r + 4) && g > (c11 + 4))
+		else if (g > (r + 4) && g > (b + 4))
 		{
 		  r = (int)(r * 1.01d);
 		  g = (int)(g * 1.07d);
-		  c11 = (int)(c11 * 1.03d);
+		  b = (int)(b * 1.03d);
 		}
-		else if (c11 > (r + 4) && c11 > (g + 4))
+		else if (b > (r + 4) && b > (g + 4))
 		{
 		  r = (int)(r * 1.01d);
 		  g = (int)(g * 1.03d);
-		  c11 = (int)(c11 * 1.07d);
+		  b = (int)(b * 1.07d);
 		}
 
 		//Red > Blue (>Green) 
-		else if ((r > (g + 4) && c11 < (g + 4)) && (Math.Abs(r - c11) <= 4))
+		else if ((r > (g + 4) && b < (g + 4)) && (Math.Abs(r - b) <= 4))
 		{
 		  r = (int)(r * 1.05d);
 		  g = (int)(g * 1.03d);
-		  c11 = (int)(c11 * 1.07d);
+		  b = (int)(b * 1.07d);
 		}
 		//Green > Blue (>Red) 
-		else if ((r < (c11 + 4) && g > (c11 + 4)) && (Math.Abs(r - g) <= 4))
+		else if ((r < (b + 4) && g > (b + 4)) && (Math.Abs(r - g) <= 4))
 		{
 		  r = (int)(r * 1.05d);
 		  g = (int)(g * 1.07d);
-		  c11 = (int)(c11 * 1.03d);
+		  b = (int)(b * 1.03d);
 		}
 		//Red > Green (>Blue) 
-		else if ((g > (r + 4) && c11 < (r + 4)) && (Math.Abs(g - c11) <= 4))
+		else if ((g > (r + 4) && b < (r + 4)) && (Math.Abs(g - b) <= 4))
 		{
 		  r = (int)(r * 1.01d);
 		  g = (int)(g * 1.07d);
-		  c11 = (int)(c11 * 1.07d);
+		  b = (int)(b * 1.07d);
 		}
 		//gray color group 
-		else if ((Math.Abs(r - g) <= 2 && Math.Abs(r - c11) <= 2 && Math.Abs(g - c11) <= 2)
-		  && (Math.Abs(140 - c11) <= 110) && color_mode <= 3)
+		else if ((Math.Abs(r - g) <= 2 && Math.Abs(r - b) <= 2 && Math.Abs(g - b) <= 2)
+		  && (Math.Abs(140 - b) <= 110) && color_mode <= 3)
 		{
 		  r = (int)(r * 1.02d);
 		  g = (int)(g * 1.04d);
-		  c11 = (int)(c11 * 1.04d);
+		  b = (int)(b * 1.04d);
 		}
 		else
 		{
 		  r = (int)(r * 1.01d);
 		  g = (int)(g * 1.03d);
-		  c11 = (int)(c11 * 1.03d);
+		  b = (int)(b * 1.03d);
 		}
 
 	  }
@@ -690,12 +690,12 @@ namespace Color_Dithering
 
 		// High branch: a channel that exceeds its ceiling after adding the accumulated error is
 		// set to the bright level. The 222 checks always pass for 0..255 inputs.
-		if (r + line_r1[j, i] > r13 || g + line_g1[j, i] > g13 || c11 + line_b1[j, i] > b13)
+		if (r + line_r1[j, i] > r13 || g + line_g1[j, i] > g13 || b + line_b1[j, i] > b13)
 		{
 
 		  r1 = r;
 		  r2 = g;
-		  r3 = c11;
+		  r3 = b;
 
 		  if (r + line_r1[j, i] > r13 && r2 < (r1 + 222) && r3 < (r1 + 222))
 		  {
@@ -721,29 +721,29 @@ namespace Color_Dithering
 			g = 0;
 		  }
 
-		  if (c11 + line_b1[j, i] > b13 && r2 < (r3 + 222) && r1 < (r3 + 222))
+		  if (b + line_b1[j, i] > b13 && r2 < (r3 + 222) && r1 < (r3 + 222))
 		  {
-			eb = c11 + line_b1[j, i] - b13;
-			c11 = 247;
+			eb = b + line_b1[j, i] - b13;
+			b = 247;
 		  }
 		  else
 		  {
-			eb = c11 + line_b1[j, i] - (b13 / 8);
-			c11 = 0;
+			eb = b + line_b1[j, i] - (b13 / 8);
+			b = 0;
 		  }
 
 		}
 		else
 		{
 		  //--****--白色度の高いRGB色を抽出--------
-		  if (r + line_r1[j, i] > ((r13 / 2) + 86) && g + line_g1[j, i] > ((g13 / 2) + 86) && c11 + line_b1[j, i] > ((b13 / 2) + 86))
+		  if (r + line_r1[j, i] > ((r13 / 2) + 86) && g + line_g1[j, i] > ((g13 / 2) + 86) && b + line_b1[j, i] > ((b13 / 2) + 86))
 		  {
 			er = r + line_r1[j, i] - (r13 / 3) - 52;
 			r = 169;
 			eg = g + line_g1[j, i] - (g13 / 3) - 52;
 			g = 168;
-			eb = c11 + line_b1[j, i] - (b13 / 3) - 52;
-			c11 = 171;
+			eb = b + line_b1[j, i] - (b13 / 3) - 52;
+			b = 171;
 		  }
 		  else
 		  {
@@ -788,23 +788,23 @@ namespace Color_Dithering
 			  g = 0;
 			}
 
-			if (c11 + line_b1[j, i] > ((b13 / 2) + 86 - 17))
+			if (b + line_b1[j, i] > ((b13 / 2) + 86 - 17))
 			{
-			  eb = c11 + line_b1[j, i] - (b13 / 3) + 31;
-			  c11 = 115;
+			  eb = b + line_b1[j, i] - (b13 / 3) + 31;
+			  b = 115;
 			}
 			else
 			{
-			  if (c11 > 2)
+			  if (b > 2)
 			  {
-				eb = c11 + line_b1[j, i] + 37;
+				eb = b + line_b1[j, i] + 37;
 			  }
 			  else
 			  {
-				eb = c11 / 2 + line_b1[j, i] - 4;
+				eb = b / 2 + line_b1[j, i] - 4;
 			  }
 
-			  c11 = 0;
+			  b = 0;
 			}
 
 		  }
@@ -879,12 +879,12 @@ namespace Color_Dithering
 		  col = i;
 		}
 
-		if (r + line_r1[j, i] > r13 || g + line_g1[j, i] > g13 || c11 + line_b1[j, i] > b13)
+		if (r + line_r1[j, i] > r13 || g + line_g1[j, i] > g13 || b + line_b1[j, i] > b13)
 		{
 
 		  r1 = r;
 		  r2 = g;
-		  r3 = c11;
+		  r3 = b;
 
 		  if (r + line_r1[j, i] > r13 && r2 < (r1 + 222) && r3 < (r1 + 222))
 		  {
@@ -908,29 +908,29 @@ namespace Color_Dithering
 			g = 0;
 		  }
 
-		  if (c11 + line_b1[j, i] > b13 && r2 < (r3 + 222) && r1 < (r3 + 222))
+		  if (b + line_b1[j, i] > b13 && r2 < (r3 + 222) && r1 < (r3 + 222))
 		  {
-			eb = c11 + line_b1[j, i] - b13;
-			c11 = 247;
+			eb = b + line_b1[j, i] - b13;
+			b = 247;
 		  }
 		  else
 		  {
-			eb = c11 + line_b1[j, i] - (b13 / 8);
-			c11 = 0;
+			eb = b + line_b1[j, i] - (b13 / 8);
+			b = 0;
 		  }
 
 		}
 		else
 		{
 		  //--****--白色度の高いRGB色を抽出--------
-		  if (r + line_r1[j, i] > ((r13 / 2) + 86) && g + line_g1[j, i] > ((g13 / 2) + 86) && c11 + line_b1[j, i] > ((b13 / 2) + 86))
+		  if (r + line_r1[j, i] > ((r13 / 2) + 86) && g + line_g1[j, i] > ((g13 / 2) + 86) && b + line_b1[j, i] > ((b13 / 2) + 86))
 		  {
 			er = r + line_r1[j, i] - (r13 / 3) - 52;
 			r = 169;
 			eg = g + line_g1[j, i] - (g13 / 3) - 52;
 			g = 168;
-			eb = c11 + line_b1[j, i] - (b13 / 3) - 52;
-			c11 = 171;
+			eb = b + line_b1[j, i] - (b13 / 3) - 52;
+			b = 171;
 		  }
 		  else
 		  {
@@ -973,23 +973,23 @@ namespace Color_Dithering
 			  g = 0;
 			}
 
-			if (c11 + line_b1[j, i] > ((b13 / 2) + 86 - 17))
+			if (b + line_b1[j, i] > ((b13 / 2) + 86 - 17))
 			{
-			  eb = c11 + line_b1[j, i] - (b13 / 3) + 31;
-			  c11 = 115;
+			  eb = b + line_b1[j, i] - (b13 / 3) + 31;
+			  b = 115;
 			}
 			else
 			{
-			  if (c11 > 2)
+			  if (b > 2)
 			  {
-				eb = c11 + line_b1[j, i] + 37;
+				eb = b + line_b1[j, i] + 37;
 			  }
 			  else
 			  {
-				eb = c11 / 2 + line_b1[j, i] - 4;
+				eb = b / 2 + line_b1[j, i] - 4;
 			  }
 
-			  c11 = 0;
+			  b = 0;
 			}
 
 		  }
@@ -1046,72 +1046,72 @@ namespace Color_Dithering
 	  //-----------------------------
 	  r = (int)(r / 1.05d);
 	  g = (int)(g / 1.05d);
-	  c11 = (int)(c11 / 1.05d);
+	  b = (int)(b / 1.05d);
 
 
 	  if (r < 0) r = 0;
 	  if (g < 0) g = 0;
-	  if (c11 < 0) c11 = 0;
+	  if (b < 0) b = 0;
 
 	  if (r > 255) r = 255;
 	  if (g > 255) g = 255;
-	  if (c11 > 255) c11 = 255;
+	  if (b > 255) b = 255;
 
 	  //--****--減色した色を白色に変更する 例：169,168,171-->144,145,147
-	  if (r == 169 && g == 168 && c11 == 171)
+	  if (r == 169 && g == 168 && b == 171)
 	  {
 		r = 144;
 		g = 145;
-		c11 = 147;
+		b = 147;
 	  }
 
-	  if (r == 114 && g == 113 && c11 == 115)
+	  if (r == 114 && g == 113 && b == 115)
 	  {
 		r = 110;
 		g = 114;
-		c11 = 118;
+		b = 118;
 	  }
 
-	  if (r == 0 && g == 245 && c11 == 247)
+	  if (r == 0 && g == 245 && b == 247)
 	  {
 		r = 0;
 		g = 235;
-		c11 = 237;
+		b = 237;
 	  }
 
-	  if (r == 0 && g == 113 && c11 == 115)
+	  if (r == 0 && g == 113 && b == 115)
 	  {
 		r = 0;
 		g = 133;
-		c11 = 135;
+		b = 135;
 	  }
 
-	  if (r == 246 && g == 0 && c11 == 0)
+	  if (r == 246 && g == 0 && b == 0)
 	  {
 		r = 246;
 		g = 30;
-		c11 = 0;
+		b = 0;
 	  }
 
-	  if (r == 114 && g == 0 && c11 == 0)
+	  if (r == 114 && g == 0 && b == 0)
 	  {
 		r = 114;
 		g = 20;
-		c11 = 0;
+		b = 0;
 	  }
 
-	  if (r == 246 && g == 245 && c11 == 0)
+	  if (r == 246 && g == 245 && b == 0)
 	  {
 		r = 236;
 		g = 245;
-		c11 = 0;
+		b = 0;
 	  }
 
-	  if (r == 114 && g == 113 && c11 == 0)
+	  if (r == 114 && g == 113 && b == 0)
 	  {
 		r = 132;
 		g = 130;
-		c11 = 0;
+		b = 0;
 	  }
 
 	  //--****--Alphaカラーを最大255にする
@@ -1130,30 +1130,30 @@ namespace Color_Dithering
 		{
 		  r = 255;
 		  g = 255;
-		  c11 = 255;
+		  b = 255;
 		}
 
 
-		if (r == 234 && g == 233 && c11 == 235)
+		if (r == 234 && g == 233 && b == 235)
 		{
 		  r = 255;
 		  g = 255;
-		  c11 = 255;
+		  b = 255;
 		}
 
 	  }
 	  else
 	  {
-		if (r == 234 && g == 233 && c11 == 235)
+		if (r == 234 && g == 233 && b == 235)
 		{
 		  r = 255;
 		  g = 255;
-		  c11 = 255;
+		  b = 255;
 		}
 	  }
 
 	  // Written back in B, G, R, A order to match the 32bpp ARGB memory layout.
-	  byte_Image_Array[(bmp_mem_data.Width * j * 4) + (i * 4) + 0] = (byte)c11;
+	  byte_Image_Array[(bmp_mem_data.Width * j * 4) + (i * 4) + 0] = (byte)b;
 	  byte_Image_Array[(bmp_mem_data.Width * j * 4) + (i * 4) + 1] = (byte)g;
 	  byte_Image_Array[(bmp_mem_data.Width * j * 4) + (i * 4) + 2] = (byte)r;
 	  byte_Image_Array[(bmp_mem_data.Width * j * 4) + (i * 4) + 3] = (byte)a;
@@ -1179,7 +1179,7 @@ namespace Color_Dithering
 	  int go = 0;
 	  int bo = 0;
 
-	  int rg3 = 0;
+	  int rgb_mean = 0;
 
 	  int r1 = 0;
 	  int r2 = 0;
@@ -1200,7 +1200,7 @@ namespace Color_Dithering
 	  int level = 255;
 	  int level_next = 0;
 
-	  int r19 = 0;
+	  int level_index = 0;
 
 	  int temp = 0;
 
@@ -1332,7 +1332,7 @@ namespace Color_Dithering
 
 	  //--****--白色度の高いRGB色を抽出
 
-	  rg3 = (r + g + b) / 3;
+	  rgb_mean = (r + g + b) / 3;
 
 	  //-----
 	  if (vector == 0)
@@ -1378,10 +1378,10 @@ namespace Color_Dithering
 		line_b1[j, i] = line_b1[j, i] - 3;
 	  }
 	  //-----
-	  while (color_array[r19] != 0)
+	  while (color_array[level_index] != 0)
 	  {
-		level = color_array[r19];
-		level_next = color_array[r19 + 1];
+		level = color_array[level_index];
+		level_next = color_array[level_index + 1];
 
 		sub = level;
 		subg = level;
@@ -1567,31 +1567,31 @@ namespace Color_Dithering
 
 		if (ro + go + bo == 0 && r > level_next && g > level_next && b > level_next && r < level && g < level && b < level && color_modeX >= 2)
 		{
-		  if (Math.Abs(r - rg3) > 3 || Math.Abs(g - rg3) > 3 || Math.Abs(b - rg3) > 3)
+		  if (Math.Abs(r - rgb_mean) > 3 || Math.Abs(g - rgb_mean) > 3 || Math.Abs(b - rgb_mean) > 3)
 		  {
-			if (r < rg3 - 2)
+			if (r < rgb_mean - 2)
 			{
 			  line_r1[j, i] = line_r1[j, i] - 3;
 			}
-			else if (r > rg3 + 2)
+			else if (r > rgb_mean + 2)
 			{
 			  line_r1[j, i] = line_r1[j, i] + 3;
 			}
 
-			if (g < rg3 - 2)
+			if (g < rgb_mean - 2)
 			{
 			  line_g1[j, i] = line_g1[j, i] - 3;
 			}
-			else if (g > rg3 + 2)
+			else if (g > rgb_mean + 2)
 			{
 			  line_g1[j, i] = line_g1[j, i] + 3;
 			}
 
-			if (b < rg3 - 2)
+			if (b < rgb_mean - 2)
 			{
 			  line_b1[j, i] = line_b1[j, i] - 3;
 			}
-			else if (b > rg3 + 2)
+			else if (b > rgb_mean + 2)
 			{
 			  line_b1[j, i] = line_b1[j, i] + 3;
 			}
@@ -1602,7 +1602,7 @@ namespace Color_Dithering
 
 		if (level_next > r && level_next > g && level_next > b)
 		{
-		  r19 = r19 + 1;
+		  level_index = level_index + 1;
 		}
 		else
 		{
@@ -1673,7 +1673,7 @@ namespace Color_Dithering
 			eb = (int)(b + line_b1[j, i] - level_next * 0.9);
 		  }
 
-		  r19 = r19 + 1;//screening
+		  level_index = level_index + 1;//screening
 		}
 
 	  }

@@ -55,7 +55,7 @@ namespace Color_Dithering
             Bitmap bmpMem = null;
 
             int i = 0;
-            int j, x, y;
+            int last_diagonal, x, y;
             int rnd_val;
 
             int previous_progress = 0;
@@ -143,16 +143,16 @@ namespace Color_Dithering
                     //ハーフサイズ化
                     if (Fm1.checkBox5.Checked)
                     {
-                        // With half size on, the helper may change Image_Y_Height. That is why j
-                        // and the lock rectangle are computed only after this step.
+                        // With half size on, the helper may change Image_Y_Height. That is why
+                        // last_diagonal and the lock rectangle are computed only after this step.
                         PC8801.pc88_deform_image_half_size(Fm1);
                     }
 
                 }
             })).Wait();
-            // Count of anti-diagonals minus one. For width 4 and height 3, j = 6, so diagonals
-            // 0..6 are visited. Progress divides by j, so j is 0 for a 1x1 padded image.
-            j = Glbl.Image_X_Width + Glbl.Image_Y_Height - 1;
+            // Count of anti-diagonals minus one. For width 4 and height 3, last_diagonal = 6, so
+            // diagonals 0..6 are visited. Progress divides by it, so it is 0 for a 1x1 padded image.
+            last_diagonal = Glbl.Image_X_Width + Glbl.Image_Y_Height - 1;
 
             Task.Factory.StartNew(new Action(() =>
             {
@@ -226,11 +226,11 @@ namespace Color_Dithering
                             x = x + 1000;
                         }
 
-                        var str_max = Convert.ToString(x);
+                        var rnd_str = Convert.ToString(x);
                         // Appending "1" makes the number end in 1, so modulo 20 it is always 1 or
                         // 11. After "- 7" the stored noise is therefore -6 or +4, e.g. "…4827" +
                         // "1" = 48271 % 20 = 11 gives +4.
-                        rnd_val = Convert.ToInt32(str_max.Substring(str_max.Length - 4, 4) + 1.ToString()) % 20;
+                        rnd_val = Convert.ToInt32(rnd_str.Substring(rnd_str.Length - 4, 4) + 1.ToString()) % 20;
                         line_r1[loop_y, loop_x] = line_r1[loop_y, loop_x] - 7 + rnd_val;
 
                         //乱数生成
@@ -243,8 +243,8 @@ namespace Color_Dithering
                             x = x + 1000;
                         }
 
-                        var str_max1 = Convert.ToString(x);
-                        rnd_val = Convert.ToInt32(str_max1.Substring(str_max1.Length - 4, 4) + 1.ToString()) % 20;
+                        var rnd_str1 = Convert.ToString(x);
+                        rnd_val = Convert.ToInt32(rnd_str1.Substring(rnd_str1.Length - 4, 4) + 1.ToString()) % 20;
                         line_g1[loop_y, loop_x] = line_g1[loop_y, loop_x] - 7 + rnd_val;
 
                         //乱数生成
@@ -257,8 +257,8 @@ namespace Color_Dithering
                             x = x + 1000;
                         }
 
-                        var str_max2 = Convert.ToString(x);
-                        rnd_val = Convert.ToInt32(str_max2.Substring(str_max2.Length - 4, 4) + 1.ToString()) % 20;
+                        var rnd_str2 = Convert.ToString(x);
+                        rnd_val = Convert.ToInt32(rnd_str2.Substring(rnd_str2.Length - 4, 4) + 1.ToString()) % 20;
                         line_b1[loop_y, loop_x] = line_b1[loop_y, loop_x] - 7 + rnd_val;
 
                         loop_x++;
@@ -286,8 +286,8 @@ namespace Color_Dithering
                             x = x + 1000;
                         }
 
-                        var str_max = Convert.ToString(x);
-                        rnd_val = Convert.ToInt32(str_max.Substring(str_max.Length - 4, 4) + 1.ToString()) % 20;
+                        var rnd_str = Convert.ToString(x);
+                        rnd_val = Convert.ToInt32(rnd_str.Substring(rnd_str.Length - 4, 4) + 1.ToString()) % 20;
                         line_r1[loop_y, loop_x] = line_r1[loop_y, loop_x] - 7 + rnd_val;
                         line_g1[loop_y, loop_x] = line_g1[loop_y, loop_x] - 7 + rnd_val;
                         line_b1[loop_y, loop_x] = line_b1[loop_y, loop_x] - 7 + rnd_val;
@@ -301,13 +301,13 @@ namespace Color_Dithering
             //*******************************
             // X8n エンジン(左から右 右から左)
             //*******************************
-            int local_i = 0;
-            int local_j = 0;
-            int local_e = 0;
+            int walk_y = 0;
+            int walk_x = 0;
+            int vector = 0;
 
-            int local_x = 0;
-            int local_y = 0;
-            for (i = 0; i <= j; i++)
+            int step_down = 0;
+            int step_up = 0;
+            for (i = 0; i <= last_diagonal; i++)
             {
                 // Pumps the UI message queue so the stop button and progress updates are handled
                 // during the long loop.
@@ -331,22 +331,22 @@ namespace Color_Dithering
                 if (Math.Abs(i) % 2 == 0)
                 {
                     // i は偶数 左から右 j 右から左
-                    local_j = i;
-                    local_i = 0;
-                    local_e = 0;
-                    local_x = 0;
+                    walk_x = i;
+                    walk_y = 0;
+                    vector = 0;
+                    step_down = 0;
                     // Runs height steps. Cells outside the image are skipped by the area check but
                     // still advance the position.
-                    while (local_x < Glbl.Image_Y_Height)
+                    while (step_down < Glbl.Image_Y_Height)
                     {
 
                         // Arguments are (column, row). The engine is called with (row, column)
                         // because its first parameter is the row.
-                        if (bmp_area_check(local_j, local_i, 0, 0) == true)
+                        if (bmp_area_check(walk_x, walk_y, 0, 0) == true)
                         {
-                            X8n_fs_engine(local_i, local_j, local_e, col, 0, array_length, Fm1);
+                            X8n_fs_engine(walk_y, walk_x, vector, col, 0, array_length, Fm1);
                         }
-                        else if (dither_vecter1 == 0 && 0 <= local_j)
+                        else if (dither_vecter1 == 0 && 0 <= walk_x)
                         {
                             dither_vecter1 = 1;
                             dither_vecter2 = 0;
@@ -356,9 +356,9 @@ namespace Color_Dithering
                             dither_vecter1 = 0;
                             dither_vecter2 = 1;
                         }
-                        local_j = local_j - 1;
-                        local_i = local_i + 1;
-                        local_x++;
+                        walk_x = walk_x - 1;
+                        walk_y = walk_y + 1;
+                        step_down++;
                     }
                 }
                 else
@@ -374,19 +374,19 @@ namespace Color_Dithering
 
                     // Starting column for an odd diagonal. E.g. with height 3 and i = 5 it is 3,
                     // and the walk goes (row 2, col 3), (1, 4), (0, 5).
-                    local_j = (0 - (Glbl.Image_Y_Height - 1)) + i;
-                    local_i = (Glbl.Image_Y_Height - 1);
-                    local_e = 1;
-                    local_y = 0 - (Glbl.Image_Y_Height - 1);
+                    walk_x = (0 - (Glbl.Image_Y_Height - 1)) + i;
+                    walk_y = (Glbl.Image_Y_Height - 1);
+                    vector = 1;
+                    step_up = 0 - (Glbl.Image_Y_Height - 1);
                     // Runs from -(height-1) to width-1, which is width+height-1 steps. That covers
                     // the longest possible diagonal in either orientation.
-                    while (local_y < Glbl.Image_X_Width)
+                    while (step_up < Glbl.Image_X_Width)
                     {
-                        if (bmp_area_check(local_j, local_i, 0, 0) == true)
+                        if (bmp_area_check(walk_x, walk_y, 0, 0) == true)
                         {
-                            X8n_fs_engine(local_i, local_j, local_e, col, 0, array_length, Fm1);
+                            X8n_fs_engine(walk_y, walk_x, vector, col, 0, array_length, Fm1);
                         }
-                        else if (dither_vecter1 == 0 && 0 <= local_j)
+                        else if (dither_vecter1 == 0 && 0 <= walk_x)
                         {
                             dither_vecter1 = 1;
                             dither_vecter2 = 0;
@@ -397,14 +397,14 @@ namespace Color_Dithering
                             dither_vecter2 = 1;
                         }
 
-                        local_i = local_i - 1;
-                        local_j = local_j + 1;
-                        local_y++;
+                        walk_y = walk_y - 1;
+                        walk_x = walk_x + 1;
+                        step_up++;
                     }
                 }
-                // Progress as a percentage plus one, e.g. i = 3, j = 6 gives 51. The last diagonal
+                // Progress as a percentage plus one, e.g. i = 3, last_diagonal = 6 gives 51. The last diagonal
                 // reports 101. The UI is refreshed only when the integer value changes.
-                progress_val = (int)((double)i / j * 100 + 1);
+                progress_val = (int)((double)i / last_diagonal * 100 + 1);
                 if (progress_val != previous_progress)
                 {
                     Fm1.progressTxt1_Update(progress_val);

@@ -88,10 +88,10 @@ namespace Color_Dithering
             Glbl.X16_DITHER_PAINT_COLOR_SET(color_mode);
             Glbl.X16_DITHER_PAINT_MONO_SET(color_mode);
 
-            // The variable e holds the last progress percentage and a holds the last value shown,
-            // so the UI is only updated when the percentage changes.
-            int e = 0;
-            int a = 0;
+            // progress_val holds the last progress percentage and previous_progress the last value
+            // shown, so the UI is only updated when the percentage changes.
+            int progress_val = 0;
+            int previous_progress = 0;
 
             for (j = 0; j < Glbl.Image_Y_Height; j++)
             {
@@ -577,8 +577,8 @@ namespace Color_Dithering
                 }));
                 // This maps the row index to a 1..101 percentage. For example, with a height of
                 // 201, row 100 gives 50+1=51.
-                e = (int)((double)j / (Glbl.Image_Y_Height - 1) * 100.0d + 1.0d);
-                if (e != a) { Fm1.progressTxt1_Update(e); Fm1.progressBar1_Update(e); a = e; }
+                progress_val = (int)((double)j / (Glbl.Image_Y_Height - 1) * 100.0d + 1.0d);
+                if (progress_val != previous_progress) { Fm1.progressTxt1_Update(progress_val); Fm1.progressBar1_Update(progress_val); previous_progress = progress_val; }
             }
 
             // This undoes the half-width step before the optional doubling, so the doubling works
@@ -601,7 +601,7 @@ namespace Color_Dithering
             catch { Fm1.Invoke((MethodInvoker)(() => { Fm1.pictureBox2.Image = null; })); }
             // The final call repeats the last percentage, so the bar ends on the value reached
             // even after a stop.
-            Fm1.progressTxt1_Update(e); Fm1.progressBar1_Update(e);
+            Fm1.progressTxt1_Update(progress_val); Fm1.progressBar1_Update(progress_val);
         }
 
         /// <summary>
@@ -637,10 +637,10 @@ namespace Color_Dithering
         /// </summary>
         public int x16_mid_color_value(int r_clr, int g_clr, int b_clr)
         {
-            int min_clr;
-            min_clr = (r_clr + g_clr + b_clr) / 3;
+            int mid_clr;
+            mid_clr = (r_clr + g_clr + b_clr) / 3;
 
-            return min_clr;
+            return mid_clr;
         }
     }
 }

@@ -1646,7 +1646,7 @@ namespace Color_Dithering
             Color getcolor;
             int i = 0, j = 0;
             int pat_val = 0, pat_val_org = 0;
-            int white_mode = 0;
+            int gray_mode = 0;
             int color_A = 0;
             int color_R = 0, color_G = 0, color_B = 0;
             int color_R_org = 0, color_G_org = 0, color_B_org = 0;
@@ -1775,11 +1775,11 @@ namespace Color_Dithering
                             Math.Abs(color_B - color_G) < 3 &&
                             Math.Abs(color_R - color_B) < 3)
                         {
-                            white_mode = 1111;
+                            gray_mode = 1111;
                         }
                         else
                         {
-                            white_mode = 0;
+                            gray_mode = 0;
                         }
 
                         pat_val = Glbl.Pat_Dither_Matrix(i % Glbl.Pat_Dither_Width, j % Glbl.Pat_Dither_Height);
@@ -1901,7 +1901,7 @@ namespace Color_Dithering
                             color_B = 0;
                         }
 
-                        if (white_mode != 1)
+                        if (gray_mode != 1)
                         {
                             if (max_color_val >= Threshold0) // 222
                             {
@@ -2584,15 +2584,16 @@ namespace Color_Dithering
         public void Painting2(int col, int pal, Form1 Fm1)
         {
             int percent = 0, percent_old = 0;
-            int i = 0, j = 0, k = 0, m = 0, n = 0, p = 0;
-            // u carries the 8-colour mode decision from the previous pixel along a row, so the
-            // choice near the hybrid threshold has hysteresis. It is reset to 1 at each row start.
-            int u = 1, v = 0, x = 0, y = 0;
+            int i = 0, j = 0, hybrid_type = 0, m = 0, n = 0, p = 0;
+            // hybrid_type_prev carries the 8-colour type decision from the previous pixel along a
+            // row, so the choice near the hybrid threshold has hysteresis. It is reset to 1 at each
+            // row start.
+            int hybrid_type_prev = 1, v = 0, pat_val_org = 0, color_mode = 0;
             int[] color_table;
             int color_table_index = 0;
             int color_table_max = 255, color_table_min = 0;
             int color_table_threshold = 0;
-            int blackdark = 0;
+            int mean_val = 0;
             float fs_div = 0.40f;
 
             int depth_org = 0, depth_tp1 = 0, depth_tp2 = 0;
@@ -2623,11 +2624,11 @@ namespace Color_Dithering
 
             Glbl.Image_X_Width = Fm1.bmp_pic_box1.Width; Glbl.Image_Y_Height = Fm1.bmp_pic_box1.Height;
 
-            // The combo index selects the palette size and the matching fs_div. The same y later
-            // selects the gamma curve, the matrix family and the threshold slope, so all of these
-            // must stay aligned with this mapping.
-            y = Glbl.ComboBox2_Parameter;
-            switch (y)
+            // The combo index selects the palette size and the matching fs_div. The same color_mode
+            // later selects the gamma curve, the matrix family and the threshold slope, so all of
+            // these must stay aligned with this mapping.
+            color_mode = Glbl.ComboBox2_Parameter;
+            switch (color_mode)
             {
                 case 0: //8
                     if (Fm1.checkBox5.Checked)
@@ -2699,7 +2700,7 @@ namespace Color_Dithering
             // Here i is the row and j the column, the reverse of Painting1 and Painting3.
             for (i = 0; i < Glbl.Image_Y_Height; i++)
             {
-                u = 1;
+                hybrid_type_prev = 1;
 
                 if (Glbl.Stop_flag == 2) { break; }
 
@@ -2719,7 +2720,7 @@ namespace Color_Dithering
                     {
                         // Only 8-colour mode reads the right and left neighbours. At the row
                         // edges, and in every other mode, the pixel itself stands in.
-                        if (j < Glbl.Image_X_Width - 1 && y == 0)
+                        if (j < Glbl.Image_X_Width - 1 && color_mode == 0)
                         {
                             getcolor = Fm1.bmp_pic_box2.GetPixel(j + 1, i);
                             Rtp1 = getcolor.R;
@@ -2738,7 +2739,7 @@ namespace Color_Dithering
 
                     try
                     {
-                        if (j > 0 && y == 0)
+                        if (j > 0 && color_mode == 0)
                         {
                             getcolor = Fm1.bmp_pic_box2.GetPixel(j - 1, i);
                             Rtp2 = getcolor.R;
@@ -2756,9 +2757,9 @@ namespace Color_Dithering
                     catch { return; }
 
                     // Measured before gamma, to choose the curve in hybrid mode. It is measured
-                    // again after gamma for the k decision.
+                    // again after gamma for the hybrid_type decision.
                     depth_org = max_color_value(R_val, G_val, B_val);
-                    if (y == 0)
+                    if (color_mode == 0)
                     {
                         depth_tp1 = max_color_value(Rtp1, Gtp1, Btp1);
                         depth_tp2 = max_color_value(Rtp2, Gtp2, Btp2);
@@ -2768,7 +2769,7 @@ namespace Color_Dithering
                     G_org = G_val;
                     B_org = B_val;
 
-                    switch (y)
+                    switch (color_mode)
                     {
                         case 0:
                             if (Fm1.checkBox5.Checked)
@@ -2882,15 +2883,15 @@ namespace Color_Dithering
                     Bdp = B_val;
 
                     depth_org = max_color_value(R_val, G_val, B_val);
-                    if (y == 0)
+                    if (color_mode == 0)
                     {
                         depth_tp1 = max_color_value(Rtp1, Gtp1, Btp1);
                         depth_tp2 = max_color_value(Rtp2, Gtp2, Btp2);
                     }
 
-                    // y only takes 0..7 from the combo mapping above, so the 999, 777, 444 and 555
-                    // blocks do not run.
-                    if (y == 999)
+                    // color_mode only takes 0..7 from the combo mapping above, so the 999, 777, 444
+                    // and 555 blocks do not run.
+                    if (color_mode == 999)
                     {
                         if (R_val > G_val + 4 && R_val > B_val + 4)
                         {
@@ -2923,7 +2924,7 @@ namespace Color_Dithering
                             B_val = (int)(B_val * 1.01);
                         }
                         else if (Math.Abs(R_val - G_val) <= 2 && Math.Abs(R_val - B_val) <= 2 && Math.Abs(G_val - B_val) <= 2 &&
-                            Math.Abs(140 - B_val) <= 110 && y <= 3)
+                            Math.Abs(140 - B_val) <= 110 && color_mode <= 3)
                         {
                             R_val = (int)(R_val * 1.00 - 2.00);
                         }
@@ -2934,7 +2935,7 @@ namespace Color_Dithering
                             B_val = (int)(B_val * 1.03);
                         }
                     }
-                    else if (y == 777)
+                    else if (color_mode == 777)
                     {
                         if (R_val > G_val + 7 && R_val > B_val + 7)
                         {
@@ -2980,7 +2981,7 @@ namespace Color_Dithering
                         }
                     }
 
-                    if (y == 444)//9外し
+                    if (color_mode == 444)//9外し
                     {
                         if (R_val > 20 && R_val < 120)
                         {
@@ -3007,7 +3008,7 @@ namespace Color_Dithering
                             B_val = B_val + 15;
                         }
                     }
-                    if (y == 555 && Fm1.checkBox5.Checked == false)//27 n8
+                    if (color_mode == 555 && Fm1.checkBox5.Checked == false)//27 n8
                     {
 
                         if (R_val > 30)
@@ -3036,7 +3037,7 @@ namespace Color_Dithering
                         }
                     }
 
-                    if (y == 777)//4000みたいなやつ
+                    if (color_mode == 777)//4000みたいなやつ
                     {
                         R_val = (int)(R_val * 1.23);
                         G_val = (int)(G_val * 1.23);
@@ -3083,7 +3084,7 @@ namespace Color_Dithering
 
                     // 343 and 512 colours: five brightness bands, each with its own offset and
                     // divisor on the 512A matrix, or on the PC-8801 matrix when halving.
-                    if (y >= 6)//4バーDM10用
+                    if (color_mode >= 6)//4バーDM10用
                     {
                         if (Rdp > 225 || Gdp > 225 || Bdp > 225)
                         {
@@ -3146,7 +3147,7 @@ namespace Color_Dithering
                             v = (int)(v + (v - v * 1.02 + (fs_div) * 1.50) / 5.00 + 2.80);
                         }
                     }
-                    else if (y == 5)//4 Dither Matrix 10
+                    else if (color_mode == 5)//4 Dither Matrix 10
                     {
                         if (Rdp > 225 || Gdp > 225 || Bdp > 225)
                         {
@@ -3209,7 +3210,7 @@ namespace Color_Dithering
                             v = (int)(v + (v - v * 1.02 + (fs_div) * 1.50) / 5.00 + 2.80);
                         }
                     }
-                    else if (y == 3 || y == 4) //64
+                    else if (color_mode == 3 || color_mode == 4) //64
                     {
                         if (Rdp > 225 || Gdp > 225 || Bdp > 225)
                         {
@@ -3396,7 +3397,7 @@ namespace Color_Dithering
                         }
                     }
 
-                    else if (y == 1 || y == 2) //16
+                    else if (color_mode == 1 || color_mode == 2) //16
                     {
                         if (Rdp > 245 || Gdp > 245 || Bdp > 245)
                         {
@@ -3494,31 +3495,31 @@ namespace Color_Dithering
                             v = (int)(v + (v - v * 1.00 + (fs_div) * 2.50) / 5.00 + 2.80);
                         }
                     }
-                    else if (y <= 0)//8
+                    else if (color_mode <= 0)//8
                     {
-                        k = 0;
+                        hybrid_type = 0;
                         // An absolute value is always at least 0, so this test always passes.
                         if (Math.Abs(Glbl.Dither_8Color_Hybrid_mode_Threshold - depth_org) >= 0)
                         {
                             // Pixels more than 10 above the hybrid threshold use type 1, and
                             // pixels more than 10 below use type 2. Inside the ±10 window the
-                            // neighbours and the previous choice (u) decide, which avoids flicker
-                            // along a row.
+                            // neighbours and the previous choice (hybrid_type_prev) decide, which
+                            // avoids flicker along a row.
                             if (depth_org > Glbl.Dither_8Color_Hybrid_mode_Threshold + 10)
                             {
-                                k = 1;
-                                u = 1;
+                                hybrid_type = 1;
+                                hybrid_type_prev = 1;
                             }
                             else if (depth_org < Glbl.Dither_8Color_Hybrid_mode_Threshold - 10)
                             {
-                                k = 2;
-                                u = 2;
+                                hybrid_type = 2;
+                                hybrid_type_prev = 2;
                             }
                             else
                             {
-                                if (depth_tp1 >= depth_org && u == 2 && depth_org > Glbl.Dither_8Color_Hybrid_mode_Threshold - 24 && (j % 3 < 2 || j % 2 < 1))
+                                if (depth_tp1 >= depth_org && hybrid_type_prev == 2 && depth_org > Glbl.Dither_8Color_Hybrid_mode_Threshold - 24 && (j % 3 < 2 || j % 2 < 1))
                                 {
-                                    k = 2; u = 2;
+                                    hybrid_type = 2; hybrid_type_prev = 2;
                                 }
                                 else if (depth_org >= Glbl.Dither_8Color_Hybrid_mode_Threshold - 10 &&
                                     (depth_tp1 > Glbl.Dither_8Color_Hybrid_mode_Threshold - 10 || depth_tp2 > Glbl.Dither_8Color_Hybrid_mode_Threshold - 10))
@@ -3527,18 +3528,18 @@ namespace Color_Dithering
                                         G_val < Glbl.Dither_8Color_Hybrid_mode_Threshold &&
                                         B_val < Glbl.Dither_8Color_Hybrid_mode_Threshold)
                                     {
-                                        k = 2; u = 2;
+                                        hybrid_type = 2; hybrid_type_prev = 2;
                                     }
-                                    else { k = 1; u = 1; }
+                                    else { hybrid_type = 1; hybrid_type_prev = 1; }
                                 }
-                                else if (depth_tp1 > Glbl.Dither_8Color_Hybrid_mode_Threshold - 10 && depth_tp2 > Glbl.Dither_8Color_Hybrid_mode_Threshold - 10) { k = 1; u = 1; }
-                                else if (depth_tp1 < Glbl.Dither_8Color_Hybrid_mode_Threshold - 10 && depth_tp2 < Glbl.Dither_8Color_Hybrid_mode_Threshold - 10) { k = 2; u = 2; }
-                                else { k = 2; u = 2; }
+                                else if (depth_tp1 > Glbl.Dither_8Color_Hybrid_mode_Threshold - 10 && depth_tp2 > Glbl.Dither_8Color_Hybrid_mode_Threshold - 10) { hybrid_type = 1; hybrid_type_prev = 1; }
+                                else if (depth_tp1 < Glbl.Dither_8Color_Hybrid_mode_Threshold - 10 && depth_tp2 < Glbl.Dither_8Color_Hybrid_mode_Threshold - 10) { hybrid_type = 2; hybrid_type_prev = 2; }
+                                else { hybrid_type = 2; hybrid_type_prev = 2; }
                             }
                         }
-                        else { k = 2; u = 2; }
+                        else { hybrid_type = 2; hybrid_type_prev = 2; }
 
-                        if ((Fm1.radioButton5.Checked) || (Fm1.radioButton9.Checked && k == 1))
+                        if ((Fm1.radioButton5.Checked) || (Fm1.radioButton9.Checked && hybrid_type == 1))
                         {
                             if (Fm1.checkBox5.Checked)
                             {
@@ -3652,7 +3653,7 @@ namespace Color_Dithering
                                 if (3 < Bdp && Bdp < 17 && j % 4 == 2 && i % 4 == 0 && v >= 1) { v = 16; R_val = 0; G_val = 0; B_val = 0; }
                             }
                         }
-                        else if (Fm1.radioButton6.Checked || (Fm1.radioButton9.Checked && k == 2))
+                        else if (Fm1.radioButton6.Checked || (Fm1.radioButton9.Checked && hybrid_type == 2))
                         {
                             if (Fm1.checkBox5.Checked)
                             {
@@ -3705,7 +3706,7 @@ namespace Color_Dithering
                                 if (15 < Bdp && Bdp < 40) { if (j % 8 > 5 || i % 8 > 6) { if (v == 8) { v = 16; } } }
                             }
                         }
-                        else if (Fm1.radioButton9.Checked && k == 3)
+                        else if (Fm1.radioButton9.Checked && hybrid_type == 3)
                         {
                             if (Fm1.checkBox5.Checked)
                             {
@@ -3788,17 +3789,17 @@ namespace Color_Dithering
                         color_table_max = color_table[color_table_index];
                         color_table_min = color_table[color_table_index + 1];
 
-                        if (y >= 3)
+                        if (color_mode >= 3)
                         {
                             // In 64+ colour modes, a pixel lying wholly in this segment has its
                             // spread from the mean widened by 5%. Channels only 0–2 above the mean
                             // are pulled down, which raises saturation before quantising.
                             if (R_val >= color_table_min && R_val <= color_table_max && G_val >= color_table_min && G_val <= color_table_max && B_val >= color_table_min && B_val <= color_table_max)
                             {
-                                blackdark = (int)((R_val + G_val + B_val) / 3.00);
-                                if (R_val - blackdark >= 3) { R_val = blackdark + (int)(Math.Abs(R_val - blackdark) * 1.05); } else { R_val = blackdark - (int)(Math.Abs(R_val - blackdark) * 1.02); }
-                                if (G_val - blackdark >= 3) { G_val = blackdark + (int)(Math.Abs(G_val - blackdark) * 1.05); } else { G_val = blackdark - (int)(Math.Abs(G_val - blackdark) * 1.02); }
-                                if (B_val - blackdark >= 3) { B_val = blackdark + (int)(Math.Abs(B_val - blackdark) * 1.05); } else { B_val = blackdark - (int)(Math.Abs(B_val - blackdark) * 1.02); }
+                                mean_val = (int)((R_val + G_val + B_val) / 3.00);
+                                if (R_val - mean_val >= 3) { R_val = mean_val + (int)(Math.Abs(R_val - mean_val) * 1.05); } else { R_val = mean_val - (int)(Math.Abs(R_val - mean_val) * 1.02); }
+                                if (G_val - mean_val >= 3) { G_val = mean_val + (int)(Math.Abs(G_val - mean_val) * 1.05); } else { G_val = mean_val - (int)(Math.Abs(G_val - mean_val) * 1.02); }
+                                if (B_val - mean_val >= 3) { B_val = mean_val + (int)(Math.Abs(B_val - mean_val) * 1.05); } else { B_val = mean_val - (int)(Math.Abs(B_val - mean_val) * 1.02); }
                             }
                             if (R_val >= 128)
                             {
@@ -3847,7 +3848,7 @@ namespace Color_Dithering
                                 if (B_val >= color_table_min - 24 + ((color_table_max + 1 - color_table_min) / 16) * (16 - (v - 1)) + (color_table_max + 1 - color_table_min) / 16 && p == 0)
                                 { B_val = color_table_max; p++; }
                             }
-                            else if (Fm1.radioButton6.Checked || (Fm1.radioButton9.Checked && k == 1))
+                            else if (Fm1.radioButton6.Checked || (Fm1.radioButton9.Checked && hybrid_type == 1))
                             {
                                 if (Fm1.checkBox11.Checked)
                                 {
@@ -3889,7 +3890,7 @@ namespace Color_Dithering
                         }
                         // Grayblack cut-off per mode: roughly the segment top plus a small offset
                         // plus the user setting. It is compared against the three-channel sum.
-                        switch (y)
+                        switch (color_mode)
                         {
                             case 0:
                                 color_table_threshold = (int)(color_table_min + (color_table_max - color_table_min) * 0.33 * 3.00 - 1.00) + Glbl.Dither_Grayblack_Threshold;
@@ -3951,17 +3952,17 @@ namespace Color_Dithering
 
                     //最後の補正処理 ---------
 
-                    x = Glbl.Pat_Dither_Matrix(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
+                    pat_val_org = Glbl.Pat_Dither_Matrix(j % Glbl.Pat_Dither_Width, i % Glbl.Pat_Dither_Height);
                     // Same rotate-by-4 of the matrix value as Painting1, used only by the
                     // white-noise test.
-                    x = x + 4;
-                    if (x >= 16)
+                    pat_val_org = pat_val_org + 4;
+                    if (pat_val_org >= 16)
                     {
-                        x = x - 16;
+                        pat_val_org = pat_val_org - 16;
                     }
 
                     if (Fm1.checkBox7.Checked && R_val >= 246 && G_val >= 245 && B_val >= 247 && 
-                        x > Glbl.Dither_White_Nize_4x4area_Threshold)
+                        pat_val_org > Glbl.Dither_White_Nize_4x4area_Threshold)
                     {
                         // Compares against the source values from before gamma, as in Painting1.
                         if (R_org < G_org && R_org < B_org && R_org < 246 - Glbl.Dither_White_Nize_Diff_Param1_Threshold + 6)

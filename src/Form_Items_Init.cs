@@ -15,8 +15,8 @@ namespace Color_Dithering
         public void dataGridView1_Update(Form1 Fm)
         {
             int i_count = 0;
-            int Task_Init_Loop_Counter;
-            for (Task_Init_Loop_Counter = 0; Task_Init_Loop_Counter < Glbl.Looking_ImageListLine; Task_Init_Loop_Counter++)
+            int i_loop_time;
+            for (i_loop_time = 0; i_loop_time < Glbl.Looking_ImageListLine; i_loop_time++)
             {
                 Fm.dataGridView1.Rows.Add();
                 // The new row is the last one, so its index is Count minus one.

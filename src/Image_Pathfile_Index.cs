@@ -18,12 +18,12 @@ namespace Color_Dithering
         /// </summary>
         public void all_Clear(Form1 Fm1)
         {
-            int kkk;
+            int row_index;
             // Rows are removed from the last index down, so each RemoveAt leaves the remaining
             // lower indexes unchanged.
-            for (kkk = Fm1.dataGridView1.Rows.Count - 1; kkk >= 0; kkk--)
+            for (row_index = Fm1.dataGridView1.Rows.Count - 1; row_index >= 0; row_index--)
             {
-                Fm1.dataGridView1.Rows.RemoveAt(kkk);
+                Fm1.dataGridView1.Rows.RemoveAt(row_index);
             }
             Glbl.Regist_ImageCount = 0;
             Fm1.textBox5.Text = Convert.ToString(Glbl.Regist_ImageCount);
@@ -52,19 +52,19 @@ namespace Color_Dithering
         /// </summary>
         public void selection_Clear(Form1 Fm1)
         {
-            string DataItem_01_String;
-            foreach(DataGridViewRow Fm01_dg1 in Fm1.dataGridView1.SelectedRows)
+            string file;
+            foreach(DataGridViewRow dg_row in Fm1.dataGridView1.SelectedRows)
             {
-                if(Fm01_dg1.IsNewRow == false)
+                if(dg_row.IsNewRow == false)
                 {
-                    DataItem_01_String = (string)Fm01_dg1.Cells[0].Value;
+                    file = (string)dg_row.Cells[0].Value;
                     // Only rows holding a non-empty first cell count as registered images, so
                     // removing a blank row leaves the count unchanged.
-                    if (DataItem_01_String != null && DataItem_01_String != "")
+                    if (file != null && file != "")
                     {
                         Glbl.Regist_ImageCount = Glbl.Regist_ImageCount - 1;
                     }
-                    Fm1.dataGridView1.Rows.Remove(Fm01_dg1);
+                    Fm1.dataGridView1.Rows.Remove(dg_row);
                     if (Fm1.dataGridView1.Rows.Count < Glbl.Looking_ImageListLine)
                     {
                         Fm1.dataGridView1.Rows.Add();

@@ -24,10 +24,10 @@ namespace Color_Dithering
             int j = 0;
             int k = 0;
             int n = 0;
-            int c1 = 0;
-            int c2 = 0;
-            int c3 = 0;
-            int c4 = 0;
+            int tight_limit = 0;
+            int loose_limit = 0;
+            int tight_margin = 0;
+            int loose_margin = 0;
             int color_mode = Fm1.X16_ComboBox4_Parameter;
             int color_A = 0;
             int color_R = 0;
@@ -389,45 +389,46 @@ namespace Color_Dithering
                                     loop_cnt = 255;
                                     // When all three channels are lit, the result would be a
                                     // whitish colour. The source is then checked for a dominant or
-                                    // a missing channel, using a tighter margin (c3 with threshold
-                                    // c1) first and a looser one (c4 with threshold c2) after.
+                                    // a missing channel, using a tighter margin (tight_margin with
+                                    // threshold tight_limit) first and a looser one (loose_margin
+                                    // with threshold loose_limit) after.
                                     if (rgb_count == 3 && color_R + color_G + color_B > 0)
                                     {
                                         switch (color_mode)
                                         {
-                                            case 0: c1 = 6; c2 = 8; c3 = 28; c4 = 26; break;
-                                            case 1: c1 = 6; c2 = 8; c3 = 28; c4 = 24; break;
-                                            case 2: c1 = 6; c2 = 8; c3 = 24; c4 = 22; break;
-                                            case 3: c1 = 8; c2 = 8; c3 = 24; c4 = 16; break;
-                                            case 4: c1 = 8; c2 = 8; c3 = 24; c4 = 12; break;
-                                            case 5: c1 = 6; c2 = 4; c3 = 16; c4 = 10; break;
-                                            default: c1 = 6; c2 = 8; c3 = 28; c4 = 26; break;
+                                            case 0: tight_limit = 6; loose_limit = 8; tight_margin = 28; loose_margin = 26; break;
+                                            case 1: tight_limit = 6; loose_limit = 8; tight_margin = 28; loose_margin = 24; break;
+                                            case 2: tight_limit = 6; loose_limit = 8; tight_margin = 24; loose_margin = 22; break;
+                                            case 3: tight_limit = 8; loose_limit = 8; tight_margin = 24; loose_margin = 16; break;
+                                            case 4: tight_limit = 8; loose_limit = 8; tight_margin = 24; loose_margin = 12; break;
+                                            case 5: tight_limit = 6; loose_limit = 4; tight_margin = 16; loose_margin = 10; break;
+                                            default: tight_limit = 6; loose_limit = 8; tight_margin = 28; loose_margin = 26; break;
                                         }
 
-                                        if ((color_R_org > color_G_org + c3 && color_R_org > color_B_org + c3 && x16_value < c1))
+                                        if ((color_R_org > color_G_org + tight_margin && color_R_org > color_B_org + tight_margin && x16_value < tight_limit))
                                         { color_G = 0; color_B = 0; }
-                                        else if ((color_G_org > color_R_org + c3 && color_G_org > color_B_org + c3 && x16_value < c1))
+                                        else if ((color_G_org > color_R_org + tight_margin && color_G_org > color_B_org + tight_margin && x16_value < tight_limit))
                                         { color_R = 0; color_B = 0; }
-                                        else if ((color_B_org > color_R_org + c3 && color_B_org > color_G_org + c3 && x16_value < c1))
+                                        else if ((color_B_org > color_R_org + tight_margin && color_B_org > color_G_org + tight_margin && x16_value < tight_limit))
                                         { color_R = 0; color_G = 0; }
-                                        else if (color_R_org + c3 < color_G_org && color_R_org + c3 < color_B_org && x16_value < c1)
+                                        else if (color_R_org + tight_margin < color_G_org && color_R_org + tight_margin < color_B_org && x16_value < tight_limit)
                                         { color_R = 0; }
-                                        else if (color_G_org + c3 < color_R_org && color_G_org + c3 < color_B_org && x16_value < c1)
+                                        else if (color_G_org + tight_margin < color_R_org && color_G_org + tight_margin < color_B_org && x16_value < tight_limit)
                                         { color_G = 0; }
-                                        else if (color_B_org + c3 < color_R_org && color_B_org + c3 < color_G_org && x16_value < c1)
+                                        else if (color_B_org + tight_margin < color_R_org && color_B_org + tight_margin < color_G_org && x16_value < tight_limit)
                                         { color_B = 0; }
 
-                                        else if ((color_R_org > color_G_org + c4 && color_R_org > color_B_org + c4 && x16_value < c2))
+                                        else if ((color_R_org > color_G_org + loose_margin && color_R_org > color_B_org + loose_margin && x16_value < loose_limit))
                                         { color_G = 0; color_B = 0; }
-                                        else if ((color_G_org > color_R_org + c4 && color_G_org > color_B_org + c4 && x16_value < c2))
+                                        else if ((color_G_org > color_R_org + loose_margin && color_G_org > color_B_org + loose_margin && x16_value < loose_limit))
                                         { color_R = 0; color_B = 0; }
-                                        else if ((color_B_org > color_R_org + c4 && color_B_org > color_G_org + c4 && x16_value < c2))
+                                        else if ((color_B_org > color_R_org + loose_margin && color_B_org > color_G_org + loose_margin && x16_value < loose_limit))
                                         { color_R = 0; color_G = 0; }
-                                        else if (color_R_org + c4 < color_G_org && color_R_org + c4 < color_B_org && x16_value < c2)
+                                        else if (color_R_org + loose_margin < color_G_org && color_R_org + loose_margin < color_B_org && x16_value < loose_limit)
                                         { color_R = 0; }
-                                        else if (color_G_org + c4 < color_R_org && color_G_org + c4 < color_B_org && x16_value < c2)
+                                        else if (color_G_org + loose_margin < color_R_org && color_G_org + loose_margin < color_B_org && x16_value < loose_limit)
                                         { color_G = 0; }
-                                        else if (color_B_org + c4 < color_R_org && color_B_org + c4 < color_G_org && x16_value < c2)
+                                        else if (color_B_org + loose_margin < color_R_org && color_B_org + loose_margin < color_G_org && x16_value < loose_limit)
                                         { color_B = 0; }
 
                                         else
